@@ -1,0 +1,176 @@
+using Pelmevel.Base;
+using System;
+using System.Net.Cache;
+
+namespace OpenAVServiceMode.Antivirus.EnginesScanner
+{
+  /// <summary>
+  /// Heuristic scanner for .bat, .ps, .ps1, .vbs and .js scripts, using command patterns and file
+  /// size.
+  /// </summary>
+  class PelmevelPrecognitive : EngineInterface
+  {
+
+    MAC mac = new MAC("PelmevelPrecognitive");
+    const string ClassName = "PelmevelPrecognitive";
+    VFS vfs = new VFS();
+    /// <summary>
+    /// These flags are never reset between scans, so one instance keeps a hit for every later file.
+    /// </summary>
+    bool isvirusBat = false;
+    bool issuspectBat = false;
+    string virusname = "";
+
+    public bool CanScanRegistry()
+    {
+      return false;
+    }
+    public string getEngineName()
+    {
+      return ClassName;
+    }
+    public string getVirusName()
+    {
+      if (issuspectBat)
+        return "Script suspected for command(s): " + virusname;
+      else if (isvirusBat)
+        return "Script with dangerous command(s): " + virusname;
+      else
+        return "Unknow virus";
+    }
+
+    public bool isSuspectet()
+    {
+      return issuspectBat;
+    }
+    public bool isVirus()
+    {
+      return isvirusBat;
+    }
+    /// <summary>
+    /// Always true, so the large-script rule is always on.
+    /// </summary>
+    static bool stopBigBatch = true;
+    static object locker = new object();
+    private bool IsBigBatchToRemove()
+    {
+      bool Ret;
+      lock (locker)
+      {
+        Ret = stopBigBatch;
+      }
+      return Ret;
+    }
+
+    /// <summary>
+    /// Accepts both backslash paths and slash paths starting with "/C:/"; the check is
+    /// case-sensitive, so "c:\windows\" does not match.
+    /// </summary>
+    public bool IsSpecialPath(ScanRequestInterface path)
+    {
+      if (path.PathGet().StartsWith("/"))
+      {
+        if (path.PathGet().StartsWith("/C:/Program Files/") || path.PathGet().StartsWith("/C:/Program Files (x86)/"))
+          return true;
+        if (path.PathGet().StartsWith("/C:/Windows/"))
+          return true;
+      }
+      else
+      {
+        if (path.PathGet().StartsWith("C:\\Program Files\\") || path.PathGet().StartsWith("C:\\Program Files (x86)\\"))
+          return true;
+        if (path.PathGet().StartsWith("C:\\Windows\\"))
+          return true;
+      }
+      return false;
+
+    }
+    public InfoRet Scan(ScanRequestInterface path)
+    {
+      if (path.isScanFile())
+      {
+        InfoRetLong iRet = vfs.FileSize(mac, path.PathGet());
+        if (iRet.noFault())
+        {
+          string tmp = path.PathGet().ToLower();
+          if (tmp.EndsWith(".bat") || tmp.EndsWith(".ps") || tmp.EndsWith(".ps1") || tmp.EndsWith(".vbs"))
+          {
+            InfoRetString iRS = vfs.FileGet(mac, path.PathGet());
+            if (iRS.noFault())
+            {
+              if (EnginePelmevel.batch.ScanBatch.isVirus(ref iRS.retVar))
+              {
+                isvirusBat = true;
+                virusname = EnginePelmevel.batch.ScanBatch.GetVirus(ref iRS.retVar);
+                // Under Program Files or Windows a virus match is downgraded to suspicious only.
+                if (IsSpecialPath(path))
+                {
+                  isvirusBat = false;
+                  issuspectBat = true;
+                }
+              }
+              else if (EnginePelmevel.batch.ScanBatch.isSuspect(ref iRS.retVar))
+              {
+                issuspectBat = true;
+                virusname = EnginePelmevel.batch.ScanBatch.GetSuspect(ref iRS.retVar);
+              }
+            }
+          }
+          if (tmp.EndsWith(".js"))
+          {
+            InfoRetString iRS = vfs.FileGet(mac, path.PathGet());
+            if (iRS.noFault())
+              if (EnginePelmevel.javascript.ScanJavaScript.IsVirus(ref iRS.retVar))
+              {
+                isvirusBat = true;
+                virusname = EnginePelmevel.javascript.ScanJavaScript.GetVirusName(ref iRS.retVar);
+                if (IsSpecialPath(path))
+                {
+                  isvirusBat = false;
+                  issuspectBat = true;
+                }
+              }
+          }
+          // Scripts over 512 KB (524288 bytes) are flagged as suspicious unless they are already
+          // marked as a virus; .js files are not included.
+          if (iRet.retVar > (512 * 1024))
+          {
+            if (IsBigBatchToRemove() && (tmp.EndsWith(".bat") || tmp.EndsWith(".ps") || tmp.EndsWith(".ps1") || tmp.EndsWith(".vbs")))
+            {
+              if (!isvirusBat)
+              {
+                virusname = "Suspicious size, possible obfuscation";
+                issuspectBat = true;
+              }
+            }
+          }
+        }
+
+      }
+      else if (path.isScanString())
+      {
+        // For strings, the extension comes from the request, and only values ending in "js" are
+        // scanned.
+        string tmp = path.ExtensionGet();
+        if (tmp.EndsWith("js"))
+        {
+          string code = path.StringGet();
+          if (EnginePelmevel.javascript.ScanJavaScript.IsVirus(ref code))
+          {
+            isvirusBat = true;
+            virusname = EnginePelmevel.javascript.ScanJavaScript.GetVirusName(ref code);
+          }
+        }
+      }
+      return new InfoRet();
+    }
+    public bool CanScanString()
+    {
+      return true;
+    }
+    public bool CanScanFile()
+    {
+      return true;
+    }
+  }
+}
