@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Pelmevel.Base;
-using MultiAntivirus.Base.Serializator;
-using OpenAVServiceMode.Antivirus.ConfigBase;
 using OpenAVServiceMode.Antivirus.EngineManager;
 using OpenAVServiceMode.Antivirus.EnginesScanner;
 

@@ -1,10 +1,8 @@
 using System.Management;
 using Microsoft.Win32;
 
-using OpenAVServiceMode.Profiles;
 
 using OpenAVServiceMode;
-using OpenAVServiceMode.Identity;
 namespace OpenAVServiceMode.Antivirus
 {
     using Pelmevel.Base;

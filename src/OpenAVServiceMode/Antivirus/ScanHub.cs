@@ -5,17 +5,12 @@ using System.Threading;
 using System.Collections.Generic;
 using System.IO;
 
- using OpenAVServiceMode.Profiles;
-using OpenAVServiceMode.Identity;
-using OpenAVServiceMode.Boucle;
 using OpenAVServiceMode.Antivirus.EnginesScanner;
 using OpenAVServiceMode.Antivirus.AntivirusProtocol;
 using OpenAVServiceMode.Antivirus.Profiles;
 using OpenAVServiceMode.IntegrationSamba;
 namespace OpenAVServiceMode.Antivirus
 {
-    using OpenAVServiceMode.Identity;
-    using OpenAVServiceMode.Profiles;
     using Pelmevel.Base;
 
 

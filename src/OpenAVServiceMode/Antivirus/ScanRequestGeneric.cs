@@ -1,12 +1,9 @@
 using System;
 
 using OpenAVServiceMode.Antivirus.AntivirusProtocol;
-using OpenAVServiceMode.Profiles;
 namespace OpenAVServiceMode.Antivirus
 {
     using OpenAVServiceMode.Antivirus.AntivirusProtocol;
-    using OpenAVServiceMode.Identity;
-    using OpenAVServiceMode.Profiles;
     using Pelmevel.Base;
 
 

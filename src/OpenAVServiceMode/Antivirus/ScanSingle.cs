@@ -1,8 +1,6 @@
 using System.Threading;
 
 using OpenAVServiceMode.Antivirus.AntivirusProtocol;
-using OpenAVServiceMode.Identity;
-using OpenAVServiceMode.Profiles;
 
 namespace OpenAVServiceMode.Antivirus
 {

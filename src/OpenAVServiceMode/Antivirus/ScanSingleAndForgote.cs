@@ -4,15 +4,11 @@ using System.Runtime;
 using System.Threading;
 using System.IO;
 using OpenAVServiceMode.Antivirus.AntivirusProtocol;
-using OpenAVServiceMode.Profiles;
-using OpenAVServiceMode.Identity;
 
 using System.DirectoryServices.ActiveDirectory;
 
 namespace OpenAVServiceMode.Antivirus
 {
-    using OpenAVServiceMode.Identity;
-    using OpenAVServiceMode.Profiles;
     using Pelmevel.Base;
     /* *
      * This class is an execptional scan system.                  <br>

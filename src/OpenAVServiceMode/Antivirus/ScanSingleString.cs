@@ -1,7 +1,5 @@
 using System.Threading;
 using OpenAVServiceMode.Antivirus.AntivirusProtocol;
-using OpenAVServiceMode.Profiles;
-using OpenAVServiceMode.Identity;
 
 namespace OpenAVServiceMode.Antivirus
 {

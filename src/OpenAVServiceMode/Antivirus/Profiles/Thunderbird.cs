@@ -2,7 +2,6 @@ using System;
 
 namespace OpenAVServiceMode.Antivirus.Profiles
 {
- using OpenAVServiceMode.Profiles;
  using Pelmevel.Base;
  public class Thunderbird
  {

@@ -1,14 +1,9 @@
 using Pelmevel.Base;
-using OpenAVServiceMode.EngineRegistry.attack;
 using OpenAVServiceMode.Precognitive;
 using System;
 using System.Data.SqlTypes;
 using System.Linq;
 using System.Windows.Forms;
-using WMPLib;
-using WUApiLib;
-using IWshRuntimeLibrary;
-using IWshShortcut = IWshRuntimeLibrary.IWshShortcut;
 
 namespace OpenAVServiceMode.EnginePelmevel.batch
 {

@@ -1,0 +1,6 @@
+#!/bin/sh
+# Installs what the program, its stand-ins and its tests need on Debian (run as root).
+set -e
+export DEBIAN_FRONTEND=noninteractive
+apt-get update -qq
+apt-get install -y -qq mono-complete xvfb xauth clamav-daemon p7zip-full curl python3 openssl ca-certificates >/dev/null

@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Threading;
+using OpenAVServiceMode.Antivirus;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MultiAntivirusSingleUse.Tests
+{
+    /// <summary>
+    /// A string scan request whose scan waits at EventScanStart until Release, so it stays in
+    /// ScanHub's lists while a test looks at them.
+    /// </summary>
+    class HeldRequest : ScanRequestInterface
+    {
+        private readonly string path;
+        private readonly ManualResetEvent release = new ManualResetEvent(false);
+        private string uuid = "";
+        private bool running;
+
+        public HeldRequest(string path) { this.path = path; }
+        public void Release() { release.Set(); }
+        public string PathGet() { return path; }
+        public string StringGet() { return ""; }
+        public string ExtensionGet() { return ""; }
+        public int GetPriority() { return 1; }
+        public bool IsForcedToScan() { return true; }
+        public bool isScanFile() { return false; }
+        public bool isScanString() { return true; }
+        public bool isScanRegistry() { return false; }
+        public void EventScanStart() { release.WaitOne(); }
+        public void EventScanEnd(bool isVirus, bool isSuspect) { }
+        public void EventScanDesc(string avname, string desc) { }
+        public void GenerateUUID() { uuid = Guid.NewGuid().ToString(); }
+        public string GetUUID() { return uuid; }
+        public bool isRunning() { return running; }
+        public void SetRunning() { running = true; }
+    }
+
+    static class Dirs
+    {
+        /// <summary>
+        /// A new empty folder under /tmp, in the backslash form that the program's callers use.
+        /// </summary>
+        public static string NewTemp()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "mav-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir.Replace('/', '\\');
+        }
+    }
+}
