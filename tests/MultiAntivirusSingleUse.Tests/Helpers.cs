@@ -40,6 +40,22 @@ namespace MultiAntivirusSingleUse.Tests
 
     static class Dirs
     {
+        public const string Eicar = @"X5O!P%@AP[4\PZX54(P^)7CC)7}$EICAR-STANDARD-ANTIVIRUS-TEST-FILE!$H+H*";
+        /// <summary>
+        /// The made-up PUA signature of the stand-in mirror.
+        /// </summary>
+        public const string Pua = "MULTIAV-MADE-UP-PUA-TOOL-MARKER";
+
+        /// <summary>
+        /// Writes a file in a new temporary folder and gives its backslash path.
+        /// </summary>
+        public static string NewFile(string name, string content)
+        {
+            string path = NewTemp() + "\\" + name;
+            File.WriteAllText(path, content);
+            return path;
+        }
+
         /// <summary>
         /// A new empty folder under /tmp, in the backslash form that the program's callers use.
         /// </summary>

@@ -42,6 +42,7 @@ namespace MultiAntivirusSingleUse.Tests
             {
                 scanning.Release();
                 waiting.Release();
+                ScanHub.Start();
             }
         }
     }

@@ -268,8 +268,9 @@ namespace OpenAVServiceMode.Antivirus
         /**
          * Add request to Scan a file
          * @param job the job t0o scan
+         * @return false if the request was refused
          */
-        public static void AddRequest(ScanRequestInterface job)
+        public static bool AddRequest(ScanRequestInterface job)
         {
             // A forced request skips the Thunderbird check but still goes through canScan below
             // when it is a file scan.
@@ -316,8 +317,10 @@ namespace OpenAVServiceMode.Antivirus
                     // static.
                     ScanHub _os = new ScanHub();
                     _os.JobsProcess();
+                    return true;
                 }
             }
+            return false;
         }
         /**
          *give a list of runing scan

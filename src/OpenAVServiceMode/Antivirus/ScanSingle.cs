@@ -115,8 +115,9 @@ namespace OpenAVServiceMode.Antivirus
 
         public void StartThread()
         {
-            // Passing this instance means ScanHub calls its EventScanEnd and EventScanDesc.
-            ScanHub.AddRequest(this);
+            // Passing this instance means ScanHub calls its EventScanEnd and EventScanDesc; a
+            // refused request ends the wait here.
+            if (!ScanHub.AddRequest(this)) EventScanEnd(false, false);
         }
 
 

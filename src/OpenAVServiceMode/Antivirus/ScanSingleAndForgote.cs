@@ -99,8 +99,7 @@ namespace OpenAVServiceMode.Antivirus
                 {
                     _d = done;
                 }
-                // Waits without a timeout; if canScan rejects the path, no scan runs and this
-                // never ends.
+                // Waits without a timeout; a request that ScanHub refuses ends it at once.
                 Thread.Sleep(200);
             } while (!_d);
 
@@ -115,7 +114,7 @@ namespace OpenAVServiceMode.Antivirus
 
         public void StartThread()
         {
-            ScanHub.AddRequest(this);
+            if (!ScanHub.AddRequest(this)) EventScanEnd(false, false);
         }
 
 

@@ -28,8 +28,13 @@ namespace Pelmevel.Base  {
 			path=fpath;
 			def=fdef;
 		}
+		/// <summary>
+		/// Makes the setting's folder first, since FileFile cannot make it from a "/" path on Mono.
+		/// </summary>
 		public InfoRet Set(int v) {
-			return new VFS().FileSet(mac,path,v.ToString());
+			VFS vfs=new VFS();
+			vfs.Backend(path).FolderMake(mac,vfs.Extends.GetPath(path,"./"));
+			return vfs.FileSet(mac,path,v.ToString());
 		}
 		private string Get() {
 			VFS vfs=new VFS();

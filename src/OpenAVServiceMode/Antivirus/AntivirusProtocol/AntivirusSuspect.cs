@@ -13,7 +13,7 @@ namespace OpenAVServiceMode.Antivirus.AntivirusProtocol
    lock (found)
    {
    MultiAntivirus.AntivirusData.InfoVirus v = new InfoVirus();
-   v.SetVirus(path, engine, virusName);
+   v.SetSuspect(path, engine, virusName);
    found.AddUnsafe(v);
    }
    }

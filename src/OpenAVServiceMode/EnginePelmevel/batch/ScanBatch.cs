@@ -270,7 +270,7 @@ namespace OpenAVServiceMode.EnginePelmevel.batch
             {
                 for (int i = 0; i < deny.Size(); i++)
                 {
-                    if (deny.Contain("&&"))
+                    if (deny.Get(i).Contains("&&"))
                     {
                         bool f = true;
                         var underby = new ArrayString(deny.Get(i), "&&");
@@ -298,7 +298,7 @@ namespace OpenAVServiceMode.EnginePelmevel.batch
             {
                 for (int i = 0; i < deny.Size(); i++)
                 {
-                    if (deny.Contain("&&"))
+                    if (deny.Get(i).Contains("&&"))
                     {
                         bool f = true;
                         var underby = new ArrayString(deny.Get(i), "&&");
@@ -326,7 +326,7 @@ namespace OpenAVServiceMode.EnginePelmevel.batch
             {
                 for (int i = 0; i < suspect.Size(); i++)
                 {
-                    if (suspect.Contain("&&"))
+                    if (suspect.Get(i).Contains("&&"))
                     {
                         bool f = true;
                         var underby = new ArrayString(suspect.Get(i), "&&");
@@ -354,7 +354,7 @@ namespace OpenAVServiceMode.EnginePelmevel.batch
             {
                 for (int i = 0; i < suspect.Size(); i++)
                 {
-                    if (suspect.Contain("&&"))
+                    if (suspect.Get(i).Contains("&&"))
                     {
                         bool f = true;
                         var underby = new ArrayString(suspect.Get(i), "&&");

@@ -1,0 +1,30 @@
+using OpenAVServiceMode.Antivirus;
+using Xunit;
+
+namespace MultiAntivirusSingleUse.Tests
+{
+    [Collection("clamd")]
+    public class J06ScanStringTests
+    {
+        [Fact]
+        public void J6_ScanStringSendsTextToClamavInstream()
+        {
+            ScanSingleString scan = new ScanSingleString(1);
+            scan.ScanString(Dirs.Eicar, ".txt");
+            Assert.True(scan.isVirus());
+            Assert.Equal("ClamAV", scan.GetAntivirusName());
+            Assert.StartsWith("Eicar-Test-Signature", scan.GetVirusName());
+        }
+
+        [Theory]
+        [InlineData(".js", true)]
+        [InlineData(".txt", false)]
+        public void JavaScriptRulesOnlyForJsExtension(string ext, bool virus)
+        {
+            ScanSingleString scan = new ScanSingleString(1);
+            scan.ScanString("var sh = new ActiveXObject(\"WScript.Shell\");", ext);
+            Assert.Equal(virus, scan.isVirus());
+            if (virus) Assert.Contains("WScript.Shell", scan.GetVirusName());
+        }
+    }
+}
