@@ -4,3 +4,4 @@ set -e
 export DEBIAN_FRONTEND=noninteractive
 apt-get update -qq
 apt-get install -y -qq mono-complete xvfb xauth clamav-daemon p7zip-full curl python3 openssl ca-certificates >/dev/null
+sh "$(dirname "$0")/portal/setup.sh"
