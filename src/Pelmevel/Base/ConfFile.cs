@@ -28,13 +28,8 @@ namespace Pelmevel.Base  {
 			path=fpath;
 			def=fdef;
 		}
-		/// <summary>
-		/// Makes the setting's folder first, since FileFile cannot make it from a "/" path on Mono.
-		/// </summary>
 		public InfoRet Set(int v) {
-			VFS vfs=new VFS();
-			vfs.Backend(path).FolderMake(mac,vfs.Extends.GetPath(path,"./"));
-			return vfs.FileSet(mac,path,v.ToString());
+			return new VFS().FileSet(mac,path,v.ToString());
 		}
 		private string Get() {
 			VFS vfs=new VFS();

@@ -136,7 +136,8 @@ namespace Pelmevel.Base
                 try
                 {
                     path = SanitizePath(path);
-                    String path2 = System.IO.Path.GetDirectoryName(path);
+                    // The folder goes back to the "/" form that FolderExist and FolderMake take.
+                    String path2 = "/" + System.IO.Path.GetDirectoryName(path);
                     InfoRetBool b = FolderExist(mac, path2);
                     if (path2 != null && path2.Length > 0 && !b.retVar)
                         FolderMake(mac, path2);
@@ -168,7 +169,8 @@ namespace Pelmevel.Base
                 try
                 {
                     path = SanitizePath(path);
-                    String path2 = System.IO.Path.GetDirectoryName(path);
+                    // The folder goes back to the "/" form that FolderExist and FolderMake take.
+                    String path2 = "/" + System.IO.Path.GetDirectoryName(path);
                     if (path2 != null && path2.Length > 0)
                     {
                         InfoRetBool b = FolderExist(mac, path2);

@@ -91,7 +91,7 @@ namespace Pelmevel.Base
             ArrayString AS = new ArrayString();
             String[] ps = PathSplit(path);
 
-            if (ps.Length == 2)
+            if (ps[0].Length != 0)
             {
                 RegistryKey key = GetRegistryKey(ps[0]);
                 key = key.OpenSubKey(ps[1]);

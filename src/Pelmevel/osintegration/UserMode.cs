@@ -53,7 +53,7 @@ namespace Pelmevel.osintegration  {
 	                    string cm=FR.FileGetStream(getMacInstaller(),RegLocalRun+soft).toString();
 	                    return new InfoRetBool(cm.Trim().CompareTo(SanitizePath(appPath))==0);
 	                }
-	                return new InfoRetBool(true);
+	                return new InfoRetBool(IRB.retVar);
 	            }
 	            return new InfoRetBool(ClassName,"IsInstallForAllUser","Unable to check if exist ["+SanitizePath(appPath)+"]",IRB);
 	        } catch (Exception E) {
