@@ -57,11 +57,21 @@ namespace MultiAntivirusSingleUse.Tests
         }
 
         /// <summary>
+        /// The tests' folders; each run starts by removing the last run's.
+        /// </summary>
+        static readonly string root = Path.Combine(Path.GetTempPath(), "mav-tests");
+
+        static Dirs()
+        {
+            if (Directory.Exists(root)) Directory.Delete(root, true);
+        }
+
+        /// <summary>
         /// A new empty folder under /tmp, in the backslash form that the program's callers use.
         /// </summary>
         public static string NewTemp()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "mav-" + Guid.NewGuid().ToString("N"));
+            string dir = Path.Combine(root, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return dir.Replace('/', '\\');
         }
