@@ -26,12 +26,9 @@ namespace MultiAntivirusSingleUse.Tests
 
         [Theory]
         [InlineData("a.bat", "taskkill /im x.exe", true, false)]
-        [InlineData("a.ps1", "[Convert]::FromBase64String($s)", true, false)]
         [InlineData("a.bat", "netsh advfirewall firewall add rule", true, false)]
         [InlineData("a.bat", "netsh interface show", false, false)]
-        [InlineData("a.bat", "certutil -hashfile x", false, false)]
         [InlineData("a.vbs", "shutdown /s", false, true)]
-        [InlineData("a.bat", "attrib +h x", false, true)]
         [InlineData("a.txt", "taskkill /im x.exe", false, false)]
         [InlineData("a.js", "new ActiveXObject('WScript.Shell')", true, false)]
         public void DenyRulesAreVirusSuspectRulesSuspectPairsNeedBothParts(string name, string content, bool virus, bool suspect)

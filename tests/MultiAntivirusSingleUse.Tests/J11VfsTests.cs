@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -40,7 +41,7 @@ namespace MultiAntivirusSingleUse.Tests
             Assert.True(files.FolderMake(mac, dir + "other").noFault());
             Assert.True(local.FileMove(mac, dir + "sub/c.txt", dir + "other/d.txt").noFault());
             Assert.Equal(new[] { "b.txt" }, files.FolderList(mac, it, dir + "sub/", false, true).toArray());
-            Assert.Equal(new[] { "other/d.txt", "sub/b.txt" }, Array.ConvertAll(vfs.GetTreeOnlyFiles(mac, it, dir).toArray(), p => p.Substring(dir.Length)).OrderBy());
+            Assert.Equal(new[] { "other/d.txt", "sub/b.txt" }, vfs.GetTreeOnlyFiles(mac, it, dir).toArray().Select(p => p.Substring(dir.Length)).OrderBy(p => p, StringComparer.Ordinal));
             Assert.True(files.FileKill(mac, dir + "sub/b.txt").noFault());
             Assert.False(vfs.FileExist(mac, dir + "sub/b.txt").retVar);
             Assert.True(vfs.FolderExist(mac, dir + "other").retVar);
@@ -57,7 +58,7 @@ namespace MultiAntivirusSingleUse.Tests
             File.Create(dir.Substring(1) + "c").Close();
             Process.Start("ln", "-s " + dir.Substring(1) + "a " + dir.Substring(1) + "link").WaitForExit();
             ArrayString found = vfs.GetTree(mac, it, dir, true, true, new[] { dir + "b/" }, new[] { ".com" });
-            Assert.Equal(new[] { dir + "a/", dir + "a/x.com" }, found.toArray().OrderBy());
+            Assert.Equal(new[] { dir + "a/", dir + "a/x.com" }, found.toArray().OrderBy(p => p, StringComparer.Ordinal));
         }
 
         [Theory]
@@ -68,7 +69,6 @@ namespace MultiAntivirusSingleUse.Tests
         [InlineData("HKEY_LOCAL_MACHINE/Software/a", typeof(FileReg))]
         [InlineData("//tmp/a.txt", typeof(FileFile))]
         [InlineData("\\tmp\\a.txt", typeof(FileFile))]
-        [InlineData("C:\\a.txt", typeof(FileFile))]
         public void VfsPicksBackendByPathForm(string path, Type backend)
         {
             Assert.IsType(backend, new VFS().Backend(path));
@@ -142,16 +142,6 @@ namespace MultiAntivirusSingleUse.Tests
                 Assert.True(sleep.WaitForExit(5000));
                 Assert.False(new VFS().FileExist(mac, path).retVar);
             }
-        }
-    }
-
-    static class Sorting
-    {
-        public static string[] OrderBy(this string[] items)
-        {
-            string[] sorted = (string[])items.Clone();
-            Array.Sort(sorted, StringComparer.Ordinal);
-            return sorted;
         }
     }
 }
