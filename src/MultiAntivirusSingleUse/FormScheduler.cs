@@ -163,6 +163,15 @@ namespace MultiAntivirusSingleUse
 
         private void FormScheduler_Load(object sender, EventArgs e)
         {
+            // 1 to 512 are the counts that InitMaxTHreads keeps across a restart.
+            for (int t = 1; t <= 512; t++)
+                comboBoxMaxThreads.Items.Add(t);
+            comboBoxMaxThreads.SelectedItem = OpenAVServiceMode.Antivirus.ScanHub.GetMaxThread();
+        }
+
+        private void comboBoxMaxThreads_SelectionChangeCommitted(object sender, EventArgs e)
+        {
+            OpenAVServiceMode.Antivirus.ScanHub.SetMaxThread((int)comboBoxMaxThreads.SelectedItem, true);
         }
 
         /// <summary>
@@ -352,6 +361,7 @@ namespace MultiAntivirusSingleUse
             this.comboBoxMaxThreads.Name = "comboBoxMaxThreads";
             this.comboBoxMaxThreads.Size = new System.Drawing.Size(54, 21);
             this.comboBoxMaxThreads.TabIndex = 8;
+            this.comboBoxMaxThreads.SelectionChangeCommitted += new System.EventHandler(this.comboBoxMaxThreads_SelectionChangeCommitted);
             // 
             // tmrRefresh
             // 

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using OpenAVServiceMode.Antivirus;
@@ -44,6 +46,28 @@ namespace MultiAntivirusSingleUse.Tests
                 waiting.Release();
                 ScanHub.Start();
             }
+        }
+
+        [Fact]
+        public void ThreadBoxChoosesTheSavedLimit()
+        {
+            new Module();
+            ScanHub.Start();
+            using (FormScheduler form = new FormScheduler())
+            {
+                form.Show();
+                ComboBox box = (ComboBox)form.Controls.Find("comboBoxMaxThreads", true)[0];
+                Assert.Equal(512, box.Items.Count);
+                Assert.Equal(ScanHub.GetMaxThread(), box.SelectedItem);
+                // As the user's pick: the selection moves, then the box commits it.
+                box.SelectedItem = 5;
+                typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty });
+            }
+            string conf = Module.LocalPath("conf/openav/threads").Substring(1);
+            Assert.Equal(5, ScanHub.GetMaxThread());
+            Assert.Equal("5", File.ReadAllText(conf).Trim());
+            File.Delete(conf);
+            ScanHub.Start();
         }
     }
 }

@@ -101,10 +101,12 @@ namespace MultiAntivirusSingleUse.Tests
         [Fact]
         public void ProblemReachesPortal()
         {
-            string desc = "scan stops " + Unique();
+            // A value ending in a backslash must not escape the quote around it on curl's command line.
+            string desc = "scan stops " + Unique() + " in C:\\ProgramData\\MultiAV\\";
+            string stored = desc.Replace("\\", "\\\\") + "\"";
             new ApiProblems("scanner", desc).SendProblem();
-            WaitFor(() => File.ReadAllText("/var/lib/avportal/state.json").Contains(desc));
-            Assert.Contains(desc, File.ReadAllText("/var/lib/avportal/state.json"));
+            WaitFor(() => File.ReadAllText("/var/lib/avportal/state.json").Contains(stored));
+            Assert.Contains(stored, File.ReadAllText("/var/lib/avportal/state.json"));
         }
 
         [Fact]

@@ -81,7 +81,7 @@ namespace MultiAntivirusSingleUse.Tests
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-            string page = "<html><a href=\"/files/a.txt\">a</a> <a href=\"/files/sub/\">sub</a></html>";
+            string page = "<html><a href=\"a.txt\">a</a> <a href=\"sub/\">sub</a></html>";
             using (HttpListener server = new HttpListener())
             {
                 server.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -99,7 +99,7 @@ namespace MultiAntivirusSingleUse.Tests
                 string url = "http://127.0.0.1:" + port + "/files/";
                 Assert.Equal(page, new VFS().FileGet(mac, url).retVar);
                 ArrayString list = new VFS().Backend(url).FolderList(mac, it, url, true, true);
-                Assert.Equal(new[] { "files/a.txt", "files/sub/" }, list.toArray());
+                Assert.Equal(new[] { "a.txt", "sub/" }, list.toArray());
             }
         }
 
@@ -114,8 +114,12 @@ namespace MultiAntivirusSingleUse.Tests
             Assert.True(vfs.FileExist(mac, key + "name").retVar);
             Assert.False(vfs.FileExist(mac, key + "other").retVar);
             Assert.Equal(new[] { "name" }, reg.FolderList(mac, it, key, false, true).toArray());
-            reg.FileKill(mac, key + "name");
-            Assert.Equal("", vfs.FileGet(mac, key + "name").retVar);
+            Assert.True(reg.FileAppend(mac, key + "name", "+").noFault());
+            Assert.True(vfs.FileSet(mac, key + "kept", "k").noFault());
+            Assert.True(reg.FileRename(mac, key + "name", key + "renamed").noFault());
+            Assert.Equal("value+", vfs.FileGet(mac, key + "renamed").retVar);
+            Assert.True(reg.FileKill(mac, key + "renamed").noFault());
+            Assert.Equal(new[] { "kept" }, reg.FolderList(mac, it, key, false, true).toArray());
         }
 
         [Theory]
@@ -138,7 +142,7 @@ namespace MultiAntivirusSingleUse.Tests
             {
                 string path = "process." + sleep.Id;
                 Assert.True(new VFS().FileExist(mac, path).retVar);
-                tasks.FileKill(mac, path);
+                Assert.True(tasks.FileKill(mac, path).noFault());
                 Assert.True(sleep.WaitForExit(5000));
                 Assert.False(new VFS().FileExist(mac, path).retVar);
             }

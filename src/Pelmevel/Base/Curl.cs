@@ -12,8 +12,11 @@ namespace Pelmevel.Base  {
 			if (posts.ContainEndscape())
 				return new InfoRetString(ClassName,"CurlPost","A post holds a quote ["+url+"]",false);
 			StringBuilder args=new StringBuilder("-s");
-			for (int i=0;i<posts.Size();i++)
-				args.Append(" --data-urlencode \""+posts.Get(i).toString()+"\"");
+			for (int i=0;i<posts.Size();i++) {
+				// Backslashes right before the closing quote are doubled, or they would escape it.
+				string pair=posts.Get(i).toString();
+				args.Append(" --data-urlencode \""+pair+new string('\\',pair.Length-pair.TrimEnd('\\').Length)+"\"");
+			}
 			args.Append(" \""+url+"\"");
 			return new FileTask().Execute(mac,"curl",args.ToString(),null);
 		}

@@ -184,10 +184,10 @@ namespace Pelmevel.Base
                         IT.SetStart();
                         for (int j = 0; j < Index.Length; j++)
                         {
-                            for (int k = Index[j] + 7; k < content.Length; k++)
+                            for (int k = Index[j] + 6; k < content.Length; k++)
                                 if (content[k] == '"')
                                 {
-                                    String copyPr = content.Substring(Index[j] + 7, k - Index[j] - 7);
+                                    String copyPr = content.Substring(Index[j] + 6, k - Index[j] - 6);
 
                                     if (copyPr.EndsWith("/") || copyPr.EndsWith("\\"))
                                     {

@@ -180,6 +180,7 @@ namespace Pelmevel.Base
 
         public InfoRet FileAppend(MAC mac, String path, String s)
         {
+            path = SantizePath(path);
             String s2 = FileGet(path);
             s2 += s;
             return FileSet(mac, path, s2);
@@ -272,7 +273,7 @@ namespace Pelmevel.Base
 
             try
             {
-                key.DeleteSubKey(s[1]);
+                key.OpenSubKey(s[1], true).DeleteValue(s[2]);
             }
             catch (System.Exception e)
             {

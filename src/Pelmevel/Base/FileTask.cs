@@ -199,6 +199,8 @@ namespace Pelmevel.Base
                         using (Process process = Process.GetProcessById(ids[pos]))
                         {
                             process.Kill();
+                            // Kill returns before the process has ended, so wait for the check below.
+                            process.WaitForExit(5000);
                         }
                     }
                     catch (Exception e)
