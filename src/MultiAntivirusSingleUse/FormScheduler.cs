@@ -57,9 +57,11 @@ namespace MultiAntivirusSingleUse
             progressBarLoadThreads.Maximum = OpenAVServiceMode.Antivirus.ScanHub.GetMaxThread();
 
             // Running threads can exceed the maximum. For example, 6 running with a maximum of 4
-            // gives a full bar while the label still reads "6/4".
-            if (OpenAVServiceMode.Antivirus.ScanHub.GetRunningThreads() < OpenAVServiceMode.Antivirus.ScanHub.GetMaxThread())
-                progressBarLoadThreads.Value = OpenAVServiceMode.Antivirus.ScanHub.GetRunningThreads();
+            // gives a full bar while the label still reads "6/4". The count is read once, so it
+            // cannot grow between the comparison and the assignment.
+            int running = OpenAVServiceMode.Antivirus.ScanHub.GetRunningThreads();
+            if (running < progressBarLoadThreads.Maximum)
+                progressBarLoadThreads.Value = running;
             else
                 progressBarLoadThreads.Value = progressBarLoadThreads.Maximum;
         }
@@ -163,8 +165,9 @@ namespace MultiAntivirusSingleUse
 
         private void FormScheduler_Load(object sender, EventArgs e)
         {
-            // 1 to 512 are the counts that InitMaxTHreads keeps across a restart.
-            for (int t = 1; t <= 512; t++)
+            // 1 to 1024 are the counts that SetMaxThread takes and InitMaxTHreads keeps across a
+            // restart.
+            for (int t = 1; t <= 1024; t++)
                 comboBoxMaxThreads.Items.Add(t);
             comboBoxMaxThreads.SelectedItem = OpenAVServiceMode.Antivirus.ScanHub.GetMaxThread();
         }

@@ -52,9 +52,8 @@ def precognitive(q):
         rows = ["\n".join(p[k] for k in ("APPNAME", "APPPATH", "APPAUTHOR", "APPVERSION", "APPHASHCRC", "APPHASHMD")) for p in state["popolarity"]]
         return "<list%s>%s</list%s>" % (q.get("RNDCODE", ""), escape("\n".join(rows)), q.get("RNDCODE", ""))
     if cmd == "suspectadd":
-        # The client puts base64 in the query unencoded: its "+" arrive as spaces.
-        item = {"APPRND": q.get("APPRND", ""), "BASE64": q.get("SUSPECTEDBASE64", "").replace(" ", "+"),
-                "PANICTYPE": q.get("PANICTYPE", ""), "EMAIL": q.get("EMAIL", "")}
+        item = {"APPRND": q.get("APPRND", ""), "BASE64": q.get("SUSPECTEDBASE64", ""),
+                "PANICTYPE": q.get("PANICTYPE", ""), "EMAIL": q.get("EMAIL", ""), "NOTE": q.get("NOTE", "")}
         return add("suspect", item, "BASE64", ("BASE64",))
     if cmd == "suspectget":
         for s in state["suspect"]:

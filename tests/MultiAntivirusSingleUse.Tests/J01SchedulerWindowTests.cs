@@ -57,7 +57,7 @@ namespace MultiAntivirusSingleUse.Tests
             {
                 form.Show();
                 ComboBox box = (ComboBox)form.Controls.Find("comboBoxMaxThreads", true)[0];
-                Assert.Equal(512, box.Items.Count);
+                Assert.Equal(1024, box.Items.Count);
                 Assert.Equal(ScanHub.GetMaxThread(), box.SelectedItem);
                 // As the user's pick: the selection moves, then the box commits it.
                 box.SelectedItem = 5;

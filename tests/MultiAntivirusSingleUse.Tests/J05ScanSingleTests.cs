@@ -1,3 +1,4 @@
+using System.IO;
 using OpenAVServiceMode.Antivirus;
 using Xunit;
 
@@ -15,6 +16,13 @@ namespace MultiAntivirusSingleUse.Tests
             Assert.False(scan.isSuspect());
             Assert.Equal("ClamAV", scan.GetAntivirusName());
             Assert.StartsWith("Eicar-Test-Signature", scan.GetVirusName());
+            // A folder with '~' in its name, such as a short name, is scanned too.
+            string tilde = Dirs.NewTemp() + "\\admini~1";
+            Directory.CreateDirectory(tilde);
+            File.WriteAllText(tilde + "\\e.com", Dirs.Eicar);
+            ScanSingle scan2 = new ScanSingle(1);
+            Assert.True(scan2.Scan(tilde + "\\e.com").noFault());
+            Assert.True(scan2.isVirus());
         }
 
         [Fact]

@@ -13,7 +13,7 @@ namespace MultiAntivirusSingleUse.Tests
             scan.ScanString(Dirs.Eicar, ".txt");
             Assert.True(scan.isVirus());
             Assert.Equal("ClamAV", scan.GetAntivirusName());
-            Assert.StartsWith("Eicar-Test-Signature", scan.GetVirusName());
+            Assert.Equal("Eicar-Test-Signature.UNOFFICIAL", scan.GetVirusName());
         }
 
         [Theory]
@@ -25,6 +25,22 @@ namespace MultiAntivirusSingleUse.Tests
             scan.ScanString("var sh = new ActiveXObject(\"WScript.Shell\");", ext);
             Assert.Equal(virus, scan.isVirus());
             if (virus) Assert.Contains("WScript.Shell", scan.GetVirusName());
+        }
+    }
+
+    /// <summary>
+    /// Outside the clamd collection: no clamd answers here.
+    /// </summary>
+    public class J06ScanStringWithoutClamdTests
+    {
+        [Fact]
+        public void ScanThatFailsIsNotClean()
+        {
+            ScanSingleString scan = new ScanSingleString(1);
+            Assert.True(scan.ScanString(Dirs.Eicar, ".txt").noFault());
+            Assert.False(scan.isVirus());
+            Assert.True(scan.isSuspect());
+            Assert.StartsWith("Scan failed: ", scan.GetVirusName());
         }
     }
 }

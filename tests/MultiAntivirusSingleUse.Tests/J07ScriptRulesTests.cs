@@ -52,6 +52,20 @@ namespace MultiAntivirusSingleUse.Tests
         }
 
         [Fact]
+        public void AnEngineKeepsNothingOfItsLastScan()
+        {
+            PelmevelPrecognitive engine = Scan(Dirs.NewFile("a.bat", "taskkill /im x.exe"));
+            Assert.True(engine.isVirus());
+            Assert.True(engine.Scan(new ScanRequestGeneric(1, Dirs.NewFile("b.bat", "echo hi"))).noFault());
+            Assert.False(engine.isVirus());
+            ClamdScan clamd = new ClamdScan();
+            Assert.True(clamd.Scan(new ScanRequestGeneric(1, Dirs.NewFile("e.com", Dirs.Eicar))).noFault());
+            Assert.True(clamd.isVirus());
+            Assert.True(clamd.Scan(new ScanRequestGeneric(1, Dirs.NewTemp() + "\\none.com")).noFault());
+            Assert.False(clamd.isVirus());
+        }
+
+        [Fact]
         public void ScriptOver512KbIsSuspect()
         {
             PelmevelPrecognitive big = Scan(Dirs.NewFile("big.bat", new string('a', 512 * 1024 + 1)));

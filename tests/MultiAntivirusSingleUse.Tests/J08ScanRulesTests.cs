@@ -29,19 +29,20 @@ namespace MultiAntivirusSingleUse.Tests
         [Fact]
         public void J8_ExceptionsAndThreadLimitAreKept()
         {
+            // An exception spares its file, whatever the case it is given in, and no other.
             string a = Dirs.NewFile("a.txt", "x");
             string b = Dirs.NewFile("b.txt", "x");
-            ScanHub.AddException(a.ToLower());
+            ScanHub.AddException(a.ToUpper());
             try
             {
-                Assert.True(ScanHub.canScan(a));
-                Assert.False(ScanHub.canScan(b));
+                Assert.False(ScanHub.canScan(a));
+                Assert.True(ScanHub.canScan(b));
             }
             finally
             {
-                ScanHub.RemoveException(a.ToLower());
+                ScanHub.RemoveException(a.ToUpper());
             }
-            Assert.True(ScanHub.canScan(b));
+            Assert.True(ScanHub.canScan(a));
 
             Assert.True(ScanHub.SetMaxThread(7, true));
             Assert.True(ScanHub.SetMaxThread(3, false));
@@ -67,12 +68,16 @@ namespace MultiAntivirusSingleUse.Tests
         }
 
         [Fact]
-        public void SavedLimitOver512FallsBackToThreePerProcessor()
+        public void SavedLimitIsKeptUpTo1024ElseThreePerProcessor()
         {
             ScanHub.SetMaxThread(600, true);
             ScanHub.Start();
+            Assert.Equal(600, ScanHub.GetMaxThread());
+            File.WriteAllText(Local("conf/openav/threads"), "1025");
+            ScanHub.Start();
             Assert.Equal(Environment.ProcessorCount * 3, ScanHub.GetMaxThread());
             File.Delete(Local("conf/openav/threads"));
+            ScanHub.Start();
         }
 
         [Theory]

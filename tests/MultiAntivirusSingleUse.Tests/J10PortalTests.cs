@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using MultiAntivirus.WebIntegration;
 using MultiAntivirusSingleUse.Hub;
@@ -27,10 +28,14 @@ namespace MultiAntivirusSingleUse.Tests
         public void J10_SubmitFileHubSendsFilesThatIdListGivesBack()
         {
             string a = Dirs.NewFile("a.exe", "first " + Unique());
-            string b = Dirs.NewFile("b.exe", "second +/+ " + Unique());
+            // Bytes whose base64 holds "+" and "/", and a file of a few hundred KB.
+            string b = Dirs.NewFile("b.exe", "");
+            File.WriteAllBytes(b, new byte[] { 0xfb, 0xff, 0xbf }.Concat(Guid.NewGuid().ToByteArray()).ToArray());
+            string c = Dirs.NewFile("c.exe", new string('c', 300 * 1024) + Unique());
             SubmitFileHub hub = new SubmitFileHub();
             hub.Add(a);
             hub.Add(b);
+            hub.Add(c);
             WaitFor(() => !hub.IsSending());
             Suspected suspected = new Suspected();
             ArrayString ids = suspected.IdList();
@@ -39,6 +44,7 @@ namespace MultiAntivirusSingleUse.Tests
             for (int i = 0; i < ids.Size(); i++) all += suspected.GetBase64(ids.Get(i)).retVar + "\n";
             Assert.Contains(Convert.ToBase64String(File.ReadAllBytes(a)), all);
             Assert.Contains(Convert.ToBase64String(File.ReadAllBytes(b)), all);
+            Assert.Contains(Convert.ToBase64String(File.ReadAllBytes(c)), all);
         }
 
         [Fact]
@@ -51,6 +57,9 @@ namespace MultiAntivirusSingleUse.Tests
             ArrayString urls = new SuspectedUrl().UrlList();
             Assert.True(urls.noFault());
             Assert.Contains(url, urls.toArray());
+            string note = "seen #" + Unique() + " & kept=whole";
+            Assert.True(new SuspectedUrl().UrlApp("phishing & co", url + "&c=3", note).noFault());
+            Assert.Contains("\"CATEGORY\": \"phishing & co\", \"SUSPECTED\": \"" + url + "&c=3\", \"NOTE\": \"" + note + "\"", File.ReadAllText("/var/lib/avportal/state.json"));
         }
 
         [Fact]
@@ -58,12 +67,12 @@ namespace MultiAntivirusSingleUse.Tests
         {
             Popolarity popolarity = new Popolarity();
             string md = Unique();
-            Assert.True(popolarity.AddApp("code", "app", "C:\\app.exe", "author", "1.0", md, "crc").noFault());
-            Assert.True(popolarity.AddApp("code", "app", "C:\\app.exe", "author", "1.0", md, "crc").noFault());
+            Assert.True(popolarity.AddApp("code", "app & co", "C:\\app.exe", "a=b", "1.0", md, "crc").noFault());
+            Assert.True(popolarity.AddApp("code", "app & co", "C:\\app.exe", "a=b", "1.0", md, "crc").noFault());
             ArrayPopolarity list = popolarity.List();
             bool found = false;
             for (int i = 0; i < list.Size(); i++)
-                found |= list.Get(i).md == md && list.Get(i).crc == "crc" && list.Get(i).path == "C:\\app.exe";
+                found |= list.Get(i).md == md && list.Get(i).crc == "crc" && list.Get(i).path == "C:\\app.exe" && list.Get(i).name == "app & co" && list.Get(i).author == "a=b";
             Assert.True(found);
         }
 

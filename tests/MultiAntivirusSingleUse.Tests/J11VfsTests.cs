@@ -88,10 +88,10 @@ namespace MultiAntivirusSingleUse.Tests
                 server.Start();
                 new Thread(() =>
                 {
-                    for (int i = 0; i < 2; i++)
+                    for (int i = 0; i < 4; i++)
                     {
                         HttpListenerContext c = server.GetContext();
-                        byte[] body = Encoding.UTF8.GetBytes(page);
+                        byte[] body = Encoding.UTF8.GetBytes(c.Request.Url.AbsolutePath.EndsWith("/empty") ? "" : page);
                         c.Response.OutputStream.Write(body, 0, body.Length);
                         c.Response.Close();
                     }
@@ -100,6 +100,8 @@ namespace MultiAntivirusSingleUse.Tests
                 Assert.Equal(page, new VFS().FileGet(mac, url).retVar);
                 ArrayString list = new VFS().Backend(url).FolderList(mac, it, url, true, true);
                 Assert.Equal(new[] { "a.txt", "sub/" }, list.toArray());
+                Assert.True(new VFS().FileExist(mac, url).retVar);
+                Assert.False(new VFS().FileExist(mac, url + "empty").retVar);
             }
         }
 
@@ -114,6 +116,10 @@ namespace MultiAntivirusSingleUse.Tests
             Assert.True(vfs.FileExist(mac, key + "name").retVar);
             Assert.False(vfs.FileExist(mac, key + "other").retVar);
             Assert.Equal(new[] { "name" }, reg.FolderList(mac, it, key, false, true).toArray());
+            // A DWORD value is read as its number.
+            Assert.True(((FileReg)reg).FileSet(mac, key + "count", 5).noFault());
+            Assert.Equal("5", vfs.FileGet(mac, key + "count").retVar);
+            Assert.True(reg.FileKill(mac, key + "count").noFault());
             Assert.True(reg.FileAppend(mac, key + "name", "+").noFault());
             Assert.True(vfs.FileSet(mac, key + "kept", "k").noFault());
             Assert.True(reg.FileRename(mac, key + "name", key + "renamed").noFault());
@@ -138,6 +144,14 @@ namespace MultiAntivirusSingleUse.Tests
             Assert.False(tasks.FolderList(mac, it, "process.", true, true).isEmpty());
             Assert.Equal("hello world", tasks.Execute(mac, "echo", "hello world", null).retVar);
             Assert.False(tasks.Execute(mac, "no-such-program", "", null).noFault());
+            // A program that reads its input, and one that fills standard error first, end.
+            System.Threading.Tasks.Task<InfoRetString> cat = System.Threading.Tasks.Task.Run(() => tasks.Execute(mac, "cat", "", new[] { "typed" }));
+            Assert.True(cat.Wait(10000));
+            Assert.Equal("typed", cat.Result.retVar);
+            System.Threading.Tasks.Task<InfoRetString> noisy = System.Threading.Tasks.Task.Run(() => tasks.Execute(mac, "sh", "-c \"head -c 200000 /dev/zero >&2; echo done\"", null));
+            Assert.True(noisy.Wait(10000));
+            Assert.Equal("done", noisy.Result.retVar);
+            Assert.False(new VFS().FileExist(mac, "process./no/such/program").retVar);
             using (Process sleep = Process.Start("sleep", "60"))
             {
                 string path = "process." + sleep.Id;

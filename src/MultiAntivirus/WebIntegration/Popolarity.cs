@@ -1,4 +1,6 @@
 namespace MultiAntivirus.WebIntegration {
+	using System.Web;
+
 	using Pelmevel.Base;
 
 	using MultiAntivirus.AntivirusData;
@@ -28,13 +30,13 @@ namespace MultiAntivirus.WebIntegration {
 			InfoRetString retf = vfs.FileGet( mac,
 				"https://www.avportal.example/vhosts/avportal/apiprecongitiveav.php?" +
 				"CMD=popolarityadd&" +
-				"APPCODE=" + appcode + "&" +
-				"APPNAME=" + appname + "&" +
-				"APPPATH=" + apppath + "&" +
-				"APPAUTHOR=" + appauth + "&" +
-				"APPVERSION=" + appversion + "&" +
-				"APPHASHCRC=" + crc + "&" +
-				"APPHASHMD=" + md + "&" +
+				"APPCODE=" + HttpUtility.UrlEncode( appcode ) + "&" +
+				"APPNAME=" + HttpUtility.UrlEncode( appname ) + "&" +
+				"APPPATH=" + HttpUtility.UrlEncode( apppath ) + "&" +
+				"APPAUTHOR=" + HttpUtility.UrlEncode( appauth ) + "&" +
+				"APPVERSION=" + HttpUtility.UrlEncode( appversion ) + "&" +
+				"APPHASHCRC=" + HttpUtility.UrlEncode( crc ) + "&" +
+				"APPHASHMD=" + HttpUtility.UrlEncode( md ) + "&" +
 				"HIDEHELP=true" );
 			
 			XML xml = new XML( retf );
@@ -64,7 +66,7 @@ namespace MultiAntivirus.WebIntegration {
 		public ArrayPopolarity List() {
 			
 			// The random code is sent with the request, and the reply must hold an element named
-			// list plus that code; otherwise an empty list is returned.
+			// list plus that code; otherwise an empty list is returned with the error.
 			GString rnd = new GString();
 			rnd.initRandomUUID( 1 );
 
@@ -101,8 +103,16 @@ namespace MultiAntivirus.WebIntegration {
 					ret.Add( info );
 				}
 				return ret;				
-			} else
-				return new ArrayPopolarity();
+			} else {
+				string err = "Error";
+				if ( xml.SubExist( "error" ) ) {
+					err = err + ": " + xml.Sub( "error" ).toString();
+				} 
+				
+				return new ArrayPopolarity( ClassName, "List",
+					err,
+					false );
+			}
 		}
 
 

@@ -28,18 +28,28 @@ namespace MultiAntivirus.WebIntegration {
 				base64 = "";
 			}
 			
-			VFS vfs = new VFS();
 			MAC mac = new MAC( ClassName );
 			
-			InfoRetString retf = vfs.FileGet( mac,
-				"https://www.avportal.example/vhosts/avportal/apiprecongitiveav.php?" +
-				"CMD=suspectadd&" +
-				"APPRND=" + license + "&" +
-				"SUSPECTEDBASE64=" + base64 + "&" +
-				"PANICTYPE=" + panictype + "&" +
-				"EMAIL=" + email + "&" +
-				"HIDEHELP=true"
-			);
+			// Posted as a form, so the base64 travels encoded in the body rather than the address;
+			// the two lists are parallel, the n-th name pairing with the n-th value.
+			ArrayString contentIsName = new ArrayString();
+			ArrayString contentIsContent = new ArrayString();
+			contentIsName.Add( "CMD" );
+			contentIsContent.Add( "suspectadd" );
+			contentIsName.Add( "APPRND" );
+			contentIsContent.Add( license );
+			contentIsName.Add( "SUSPECTEDBASE64" );
+			contentIsContent.Add( base64 );
+			contentIsName.Add( "PANICTYPE" );
+			contentIsContent.Add( panictype );
+			contentIsName.Add( "EMAIL" );
+			contentIsContent.Add( email );
+			contentIsName.Add( "NOTE" );
+			contentIsContent.Add( note );
+			contentIsName.Add( "HIDEHELP" );
+			contentIsContent.Add( "true" );
+			
+			InfoRetString retf = new WebPost().SendPost( mac, VfsUrl, contentIsName, contentIsContent );
 			
 			XML xml = new XML( retf );
 			

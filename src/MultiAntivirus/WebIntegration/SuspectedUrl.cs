@@ -17,8 +17,10 @@ namespace MultiAntivirus.WebIntegration {
 				string url,
 				string note) {
 
-			// Encoded so any ?, & or = in the address cannot split the query string.
+			// Encoded so any ?, &, = or # in the values cannot split the query string.
+			category = HttpUtility.UrlEncode( category );
 			url = HttpUtility.UrlEncode( url );
+			note = HttpUtility.UrlEncode( note );
 			
 			VFS vfs = new VFS();
 			MAC mac = new MAC( ClassName );
@@ -57,7 +59,7 @@ namespace MultiAntivirus.WebIntegration {
 
 		/// <summary>
 		/// The reply must hold an element named list plus the random code, else an empty array is
-		/// returned with no error.
+		/// returned with the error.
 		/// </summary>
 		public ArrayString UrlList() {
 			
@@ -82,8 +84,16 @@ namespace MultiAntivirus.WebIntegration {
 				// Blank and whitespace-only lines are removed from the one-per-line result.
 				array.KillEmptyOrSpace();
 				return array;				
-			} else
-				return new ArrayString();
+			} else {
+				string err = "Error";
+				if ( xml.SubExist( "error" ) ) {
+					err = err + ": " + xml.Sub( "error" ).toString();
+				} 
+				
+				return new ArrayString( ClassName, "UrlList",
+					err,
+					false );
+			}
 		}
 
 	}

@@ -38,13 +38,15 @@ namespace MultiAntivirusSingleUse.Hub
 
             lock (files)
             {
+                // No sender runs while the flag is down, even when the queue looks empty
+                // because a sender took it.
+                emptyOld = !sending;
                 sending = true;
-                emptyOld = files.isEmpty();
 
                 files.Add(url);
             }
 
-            // Only the Add that finds the queue empty starts a sender thread. Later adds are
+            // Only the Add that finds no sender running starts a sender thread. Later adds are
             // picked up by that thread's loop, so three quick adds start one thread.
             if (emptyOld)
             {

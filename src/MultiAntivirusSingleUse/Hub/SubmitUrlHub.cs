@@ -38,13 +38,15 @@ namespace MultiAntivirusSingleUse.Hub
 
             lock (urls)
             {
+                // No sender runs while the flag is down, even when the queue looks empty
+                // because a sender took it.
+                emptyOld = !sending;
                 sending = true;
-                emptyOld = urls.isEmpty();
 
                 urls.Add(url);
             }
 
-            // Only the Add that finds the queue empty starts a sender thread. Later adds are
+            // Only the Add that finds no sender running starts a sender thread. Later adds are
             // picked up by that thread's loop instead of starting another.
             if (emptyOld)
             {

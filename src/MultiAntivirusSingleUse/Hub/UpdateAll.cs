@@ -30,6 +30,10 @@ namespace MultiAntivirusSingleUse.Hub {
 		}
 		
 		public void Start() {
+			// The run is not ended from here until Job ends it.
+			lock( locker ) {
+				endJob = false;
+			}
 			// Background thread, so an unfinished refresh does not keep the process alive at exit.
 			Thread thr = new Thread( Job );
 			thr.IsBackground = true;
@@ -74,9 +78,15 @@ namespace MultiAntivirusSingleUse.Hub {
 		}
 		
 		/// <summary>
-		/// Sets endJob in both branches; errJob is set only when the update reports a fault.
+		/// Clears the last run's status first, then sets endJob in both branches; errJob is set
+		/// only when the update reports a fault.
 		/// </summary>
 		public void Job() {
+			
+			lock( locker ) {				
+				endJob = false;
+				errJob = "";
+			}
 			
 			MAC mac = new MAC("update");
 			

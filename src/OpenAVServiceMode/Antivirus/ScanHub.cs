@@ -60,7 +60,7 @@ namespace OpenAVServiceMode.Antivirus
         public static int SizeScanning()
         {
             int _r;
-            lock (jobS)
+            lock (jobSscanning)
             {
                 _r = jobSscanning.Count;
             }
@@ -102,8 +102,8 @@ namespace OpenAVServiceMode.Antivirus
         {
             bool _r = false;
 
-            // The accepted range is 1 to 1024, while InitMaxTHreads treats a stored value above
-            // 512 as invalid, so a saved value of 600 is replaced on the next load.
+            // The accepted range is 1 to 1024, the same range InitMaxTHreads keeps on the next
+            // load.
             if (t > 0 && t < 1025)
             {
                 lock (maxtheadLocker)
@@ -187,7 +187,7 @@ namespace OpenAVServiceMode.Antivirus
                 ConfFile _conf = new ConfFile(Module.LocalPath("conf/openav/threads"), (Environment.ProcessorCount * 3));
                 maxThreads = _conf.GetInt();
 
-                if (maxThreads <= 0 || maxThreads > 512)
+                if (maxThreads <= 0 || maxThreads > 1024)
                 {
                     maxThreads = (Environment.ProcessorCount * 3);
                     // Guards against a processor count of zero, which keeps at least one scan
@@ -206,13 +206,12 @@ namespace OpenAVServiceMode.Antivirus
         //runtime manualy
         public static void AddException(string path)
         {
-            // The entry goes into the accept list, which turns the file filter in canScan from
-            // accept-all into accept-only-listed as soon as it holds one entry.
-            cacheAcceptFile.Add(path);
+            // The entry goes into the excluded files, lower-cased as canScan compares them.
+            cacheExludedFile.Add(path.ToLower());
         }
         public static void RemoveException(string path)
         {
-            cacheAcceptFile.Kill(path);
+            cacheExludedFile.Kill(path.ToLower());
         }
 
 
@@ -426,16 +425,16 @@ namespace OpenAVServiceMode.Antivirus
             int _runningThreadsloc;
             ScanRequestInterface _job = null;
 
-            lock (jobSscanning)
-            {
-                // The thread count is read before the limit is fetched and is not re-read, so two
-                // concurrent calls can each start a thread past the limit.
-                _runningThreadsloc = runningThreads;
-            }
             int _maxLocalThreads = ScanHub.GetMaxThread();
 
             lock (jobS)
             {
+                // The thread count is read and raised while jobS is held, so two concurrent calls
+                // cannot both take the last free thread.
+                lock (jobSscanning)
+                {
+                    _runningThreadsloc = runningThreads;
+                }
                 bool _loopcontinue;
                 do
                 {
@@ -500,17 +499,21 @@ namespace OpenAVServiceMode.Antivirus
                         }
                     }
                 } while (_loopcontinue);
+
+                if (_job != null)
+                {
+                    lock (jobSscanning)
+                    {
+                        jobSscanning.Add(_job);
+                        // Counted under the jobSscanning lock, the same lock GetRunningThreads and
+                        // ThreadScan use.
+                        runningThreads++;
+                    }
+                }
             }
 
             if (_job != null)
             {
-                lock (jobSscanning)
-                {
-                    jobSscanning.Add(_job);
-                    // Counted under the jobSscanning lock, the same lock GetRunningThreads and
-                    // ThreadScan use.
-                    runningThreads++;
-                }
                 Thread _job1 = new Thread(new ThreadStart(ThreadScan));
                 _job1.IsBackground = true;
                 _job1.Start();
@@ -551,6 +554,7 @@ namespace OpenAVServiceMode.Antivirus
             }
 
             EnginesScan _escan = null;
+            string _fault = null;
             try
             {
                 _escan = new EnginesScan(false);
@@ -561,6 +565,7 @@ namespace OpenAVServiceMode.Antivirus
                 StackTrace _st = new StackTrace(m);
                 Report.SBug("ScanHub", "ThreadScan", m.Message);
                 Report.SBug("ScanHub", "ThreadScan", _st.ToString());
+                _fault = "Scan failed: " + m.Message;
             }
 
             if (_job != null)
@@ -581,7 +586,15 @@ namespace OpenAVServiceMode.Antivirus
                 }
             }
 
-            if (_escan != null)
+            if (_fault != null && _job != null)
+            {
+                // A scan that threw did not look at the request, so it is reported as a suspect
+                // with the error, not as clean.
+                _job.EventScanDesc("ScanHub", _fault);
+                _job.EventScanEnd(false, true);
+                AntivirusSuspect _av2 = new AntivirusSuspect("ScanHub", _fault, _job.PathGet(), _job.isScanFile(), _job.isScanString(), _job.isScanRegistry());
+            }
+            else if (_escan != null)
             {
                 bool _isVirus = _escan.isVirus();
                 bool _issuspectet = _escan.isSuspectet();

@@ -202,10 +202,10 @@ namespace OpenAVServiceMode.Antivirus
         public string ExtensionGet()
         {
             string _r;
-            // Takes the text from the last dot, so "C:\a.b\file" gives ".b\file", and a name with
-            // no dot gives "".
+            // Takes the text from the last dot of the file name, so "C:\a.b\file" and a name with
+            // no dot give "".
             int _i = path.LastIndexOf('.');
-            if (_i == -1)
+            if (_i == -1 || _i < path.LastIndexOfAny(new char[] { '\\', '/' }))
             {
                 _r = "";
             }

@@ -96,11 +96,12 @@ namespace OpenAVServiceMode.Precognitive
                     p.BeginOutputReadLine();
                     p.BeginErrorReadLine();
                     p.WaitForExit();
+                    p.Close();
 
                 }
                 catch (Exception ex)
                 {
-
+                    return new InfoRet(ClassName, "AskServer", "curl: " + ex.Message, false);
                 }
             }
 

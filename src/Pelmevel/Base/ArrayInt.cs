@@ -68,7 +68,8 @@ namespace Pelmevel.Base  {
 				// Refuses growth once Count reaches int.MaxValue, reporting false instead of
 				// letting List throw.
 				if (act.Count!=int.MaxValue){
-					for (int i=0;i<e.Size();i++)
+					// The size is taken once, so adding a list to itself copies it once.
+					for (int i=0,n=e.Size();i<n;i++)
 						act.Add(e.Get(i));
 					retV=true;
 				} else retV=false;

@@ -31,7 +31,7 @@ namespace Pelmevel.Base
                 if (s.noFault())
                 {
                     String content = s.toString();
-                    return new InfoRetBool(!(content.Length == 0 && content.Contains("404") && content.Contains("503")) || !content.Contains("505"));
+                    return new InfoRetBool(!(content.Length == 0 || content.Contains("404") || content.Contains("503") || content.Contains("505")));
                 }
 
                 return new InfoRetBool(FileHttp.ClassName, "FileExist", "Open the stream on url [" + path + "]", s);

@@ -105,8 +105,9 @@ namespace Pelmevel.Base
                         {
                             s = key.GetValueNames();
                         }
-                        catch (System.Exception)
+                        catch (System.Exception e)
                         {
+                            return new ArrayString(FileReg.ClassName, "FolderList", path + " " + e.Message, true);
                         }
 
                         if (s != null)
@@ -123,8 +124,9 @@ namespace Pelmevel.Base
                         {
                             s = key.GetSubKeyNames();
                         }
-                        catch (System.Exception)
+                        catch (System.Exception e)
                         {
+                            return new ArrayString(FileReg.ClassName, "FolderList", path + " " + e.Message, true);
                         }
 
                         if (s != null)
@@ -248,8 +250,11 @@ namespace Pelmevel.Base
                 new Report().Bug(FileReg.ClassName, "FileGet", path + " " + e.Message);
             }
 
-            if (o != null)
-                return (String)o;
+            // DWORD and binary values, which FileSet writes too, are read as text.
+            if (o is byte[])
+                return System.Text.Encoding.ASCII.GetString((byte[])o);
+            else if (o != null)
+                return o.ToString();
             else
                 return String.Empty;
 

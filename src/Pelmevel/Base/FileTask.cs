@@ -24,6 +24,9 @@ namespace Pelmevel.Base
         [DllImport("kernel32.dll")]
         static extern int ResumeThread(IntPtr hThread);
 
+        [DllImport("kernel32.dll")]
+        static extern bool CloseHandle(IntPtr hObject);
+
         public enum ThreadAccess : int
         {
             TERMINATE = (0x0001),
@@ -61,12 +64,13 @@ namespace Pelmevel.Base
 
                             if (pOpenThread == IntPtr.Zero)
                             {
-                                break;
+                                continue;
                             }
                             if (pause)
                                 SuspendThread(pOpenThread);
                             else
                                 ResumeThread(pOpenThread);
+                            CloseHandle(pOpenThread);
                             pT.Dispose();
                         }
                     }
@@ -108,7 +112,7 @@ namespace Pelmevel.Base
                             {
                                 string cl = (string)thisObject["CommandLine"];
                                 int p1 = cl.IndexOf("-jar ");
-                                int p2 = cl.IndexOf(".jar");
+                                int p2 = cl.IndexOf(".jar", p1 + 1);
                                 if (p1 != -1 && p2 != -1)
                                 {
                                     fin = cl.Substring(p1 + 5, p2 - p1 - 5 + 4);
@@ -273,12 +277,12 @@ namespace Pelmevel.Base
                         if (s.Length > 4 && s[5] == ':') s = s.Substring(4);
                         al.Add(s);
                     }
-                    ps[i].Dispose();
                 }
                 catch (Exception e)
                 {
 
                 }
+                ps[i].Dispose();
             }
             IT.SetEnd();
             return al;
@@ -408,6 +412,8 @@ namespace Pelmevel.Base
         public InfoRetBool FileExist(MAC mac, string path)
         {
             int[] ids = GetIdAndRemovePrefix(path);
+            // A path that no running process matches does not exist.
+            if (ids.Length == 0) return new InfoRetBool(false);
             for (int pos = 0; pos < ids.Length; pos++)
                 if (FileExist(mac, ids[pos]).retVar == false) return new InfoRetBool(false);
             return new InfoRetBool(true);
@@ -496,16 +502,19 @@ namespace Pelmevel.Base
                     start.CreateNoWindow = true;
                     using (Process process = Process.Start(start))
                     {
-                        toret = process.StandardOutput.ReadToEnd().Trim();
+                        // Standard error is read beside standard output, and the input is written
+                        // and closed first, so neither side waits on the other.
+                        System.Threading.Tasks.Task<string> error = process.StandardError.ReadToEndAsync();
                         if (input != null)
                         {
                             for (int pos = 0; pos < input.Length; pos++)
                             {
                                 process.StandardInput.WriteLine(input[pos]);
-                                process.StandardOutput.ReadToEnd();
                             }
+                            process.StandardInput.Close();
                         }
-                        if (toret.Trim().Length == 0) toret = process.StandardError.ReadToEnd().Trim();
+                        toret = process.StandardOutput.ReadToEnd().Trim();
+                        if (toret.Trim().Length == 0) toret = error.Result.Trim();
                     }
                     return new InfoRetString(toret);
                 }

@@ -11,6 +11,7 @@ namespace Pelmevel.Base
     public class FirewallSocket
     {
         private Socket primitive;
+        private bool closed = false;
         private void AddAsSocketServer()
         {
 
@@ -35,7 +36,16 @@ namespace Pelmevel.Base
             IPAddress ipAdd = IPAddress.Parse(host);
             IPEndPoint remoteEP = new IPEndPoint(ipAdd, port);
             primitive = new Socket(ipAdd.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-            connect(remoteEP);
+            try
+            {
+                connect(remoteEP);
+            }
+            catch
+            {
+                // The socket that failed to connect is released before the error goes on.
+                primitive.Close();
+                throw;
+            }
             AddAsSocketClient();
         }
 
@@ -140,6 +150,7 @@ namespace Pelmevel.Base
         {
             Remove();
             primitive.Close();
+            closed = true;
         }
 
         public String tostring()
@@ -159,7 +170,8 @@ namespace Pelmevel.Base
 
         public bool isClosed()
         {
-            return !primitive.Connected;
+            // Closed by close(), not merely unconnected.
+            return closed;
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Web;
 
 namespace Pelmevel.Base  {
 	/// <summary>
@@ -14,7 +15,7 @@ namespace Pelmevel.Base  {
 			StringBuilder body=new StringBuilder();
 			for (int i=0;i<names.Size();i++) {
 				if (i!=0) body.Append("&");
-				body.Append(Uri.EscapeDataString(names.Get(i))+"="+Uri.EscapeDataString(values.Get(i)));
+				body.Append(HttpUtility.UrlEncode(names.Get(i))+"="+HttpUtility.UrlEncode(values.Get(i)));
 			}
 			try {
 				byte[] data=Encoding.UTF8.GetBytes(body.ToString());

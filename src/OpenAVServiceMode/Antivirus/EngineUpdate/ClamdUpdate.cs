@@ -118,15 +118,17 @@ namespace OpenAVServiceMode.Antivirus.EngineUpdate
     {
 
       // Only one update runs at a time; if one is already active this returns success at once
-      // without waiting for it.
-      if (!ApiIsWorking(mac))
+      // without waiting for it. Working is tested and set under one lock.
+      bool start;
+      lock (locker) { start = !Working; if (start) { Working = true; WorkingProgress = 0; } }
+      if (start)
       {
-        lock (locker) { Working = true; WorkingProgress = 0; }
         VFS vfs = new VFS();
         // The executable is taken from the mybin path, while Initialization writes the conf under
         // Module.LocalPath.
         string dbDir = vfs.Extends.GetPath(mac, "mybin") + "clamav/";
         dbDir = dbDir.Replace('/', Path.DirectorySeparatorChar);
+        int exitCode = -1;
         try
         {
           using (Process process = new Process())
@@ -183,6 +185,7 @@ namespace OpenAVServiceMode.Antivirus.EngineUpdate
               line = null;
             }
             process.WaitForExit();    //blocco nel thread
+            exitCode = process.ExitCode;
             process.Close();
           }
         }
@@ -196,8 +199,10 @@ namespace OpenAVServiceMode.Antivirus.EngineUpdate
         lock (locker)
         {
           Working = false;
-          // The update counts as done only if the last bar seen reached 100; a run that ends
-          // earlier reports "Not end update".
+          // freshclam exits with 0 when the database is updated or already up to date, and an
+          // up-to-date run prints no bar. Otherwise the update counts as done only if the last
+          // bar seen reached 100; a run that ends earlier reports "Not end update".
+          if (exitCode == 0) WorkingProgress = 100;
           if (WorkingProgress == 100)
             return new InfoRet();
           return new InfoRet(ClassName, "UpdateNowAndReturn", "Not end update", false);

@@ -62,6 +62,7 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
     public InfoRet Scan(ScanRequestInterface path)
     {
       AntiMalwareScanInterface r = new AntiMalwareScanInterface();
+      cisVirus = false;
 
       if (path.isScanFile())
       {

@@ -17,7 +17,7 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
   {
     private const string ClassName = "ClamdScan";
     /// <summary>
-    /// Holds the raw clamd reply; findings are added to it and the field is never cleared.
+    /// Holds the raw clamd reply of the last scan; each scan clears it first.
     /// </summary>
     private string ret = string.Empty;
 
@@ -83,6 +83,7 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
     }
     public InfoRet Scan(ScanRequestInterface FileToScan)
     {
+      ret = string.Empty;
       bool r;
       lock (locker)
       {
@@ -112,9 +113,9 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
 
                 for (int i = 0; i < result.InfectedFiles.Count; i++)
                 {
-                  // The reply is rebuilt in the "name: virus" form, so the local parsing methods
-                  // also work on remote results.
-                  ret += result.InfectedFiles[i].FileName + ": " + result.InfectedFiles[i].VirusName + "\n";
+                  // The reply is rebuilt in the "name: virus FOUND" form, so the local parsing
+                  // methods also work on remote results.
+                  ret += result.InfectedFiles[i].FileName + ": " + result.InfectedFiles[i].VirusName + " FOUND\n";
                 }
               }
             }
@@ -140,7 +141,7 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
               {
                 for (int i = 0; i < result.InfectedFiles.Count; i++)
                 {
-                  ret += result.InfectedFiles[i].FileName + ": " + result.InfectedFiles[i].VirusName + "\n";
+                  ret += result.InfectedFiles[i].FileName + ": " + result.InfectedFiles[i].VirusName + " FOUND\n";
                 }
               }
             }
@@ -163,9 +164,8 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
         string input_path = FileToScan.PathGet();
         input_path = Path.GetFullPath(input_path);
 
-        // Paths holding '~', such as 8.3 short names, are skipped, and the method returns success
-        // without scanning.
-        if (input_path.Length > 0 && vfs.FileExist(new Pelmevel.Base.MAC("scanner"), FileToScan.PathGet()).retVar == true && input_path.Contains("~") == false)
+        // Paths holding '~', such as 8.3 short names, are scanned as any other.
+        if (input_path.Length > 0 && vfs.FileExist(new Pelmevel.Base.MAC("scanner"), FileToScan.PathGet()).retVar == true)
         {
           // zMULTISCAN uses clamd's null-terminated command form, which is why the request ends
           // with \0.
@@ -194,20 +194,23 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
             {
               answerBuilder.Append(Encoding.ASCII.GetString(answerBuffer, 0, bytesRead));
             }
-            // Replaces any earlier reply, unlike the remote path, which adds to it.
+            // The whole reply of this scan.
             ret = answerBuilder.ToString();
           }
 
           catch (SocketException e)
           {
+            client.Close();
             return new InfoRet(ClassName, "Scan", "Clamd socket connection problem: " + e.Message, false);
           }
           catch (IOException e)
           {
+            client.Close();
             return new InfoRet(ClassName, "Scan", "Clamd IO connection problem: " + e.Message, false);
           }
           catch (Exception e)
           {
+            client.Close();
             return new InfoRet(ClassName, "Scan", "Clamd connection problem: " + e.Message, false);
           }
           try
@@ -261,7 +264,7 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
           {
             for (int i = 0; i < result.InfectedFiles.Count; i++)
             {
-              ret += result.InfectedFiles[i].FileName + ": " + result.InfectedFiles[i].VirusName + "\n";
+              ret += result.InfectedFiles[i].FileName + ": " + result.InfectedFiles[i].VirusName + " FOUND\n";
             }
           }
         }

@@ -78,6 +78,8 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
       StringBuilder sb = new StringBuilder();
       cIsVirus = false;
       cIsSuspected = false;
+      cAntiVirusName = "Multiple Engine";
+      cVirusName = null;
       bool Error = false;
       // The loop stops at the first virus, so later engines are skipped and their state is not
       // updated.

@@ -15,7 +15,7 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
     const string ClassName = "PelmevelPrecognitive";
     VFS vfs = new VFS();
     /// <summary>
-    /// These flags are never reset between scans, so one instance keeps a hit for every later file.
+    /// These flags are reset at the start of each scan, so a hit is never carried to a later file.
     /// </summary>
     bool isvirusBat = false;
     bool issuspectBat = false;
@@ -87,6 +87,9 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
     }
     public InfoRet Scan(ScanRequestInterface path)
     {
+      isvirusBat = false;
+      issuspectBat = false;
+      virusname = "";
       if (path.isScanFile())
       {
         InfoRetLong iRet = vfs.FileSize(mac, path.PathGet());

@@ -59,7 +59,7 @@ namespace OpenAVServiceMode.EnginePelmevel.batch
             f1.Add(".Move");
             f1.Add(".MoveFile");
             f1.Add(".CreateTextFile");
-            return deny;
+            return f1;
         }
 
         private ArrayString OperationDelete()

@@ -11,7 +11,7 @@ namespace OpenAVServiceMode.EnginePelmevel.javascript
     {
         public static bool IsVirus(ref string js)
         {
-            if (js.Contains("win32_") || js.Contains("schtask.exe"))
+            if (js.Contains("win32_") || js.Contains("schtasks.exe"))
             {
                 return true;
 
@@ -31,9 +31,9 @@ namespace OpenAVServiceMode.EnginePelmevel.javascript
             {
                 return "win32 call";
             }
-            else if (js.Contains("schtask.exe"))
+            else if (js.Contains("schtasks.exe"))
             {
-                return "schtask.exe";
+                return "schtasks.exe";
             }
             else if (js.Contains("WScript.Shell"))
             {
