@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Pelmevel.Base;
 using Xunit;
 
@@ -145,10 +146,10 @@ namespace MultiAntivirusSingleUse.Tests
             Assert.Equal("hello world", tasks.Execute(mac, "echo", "hello world", null).retVar);
             Assert.False(tasks.Execute(mac, "no-such-program", "", null).noFault());
             // A program that reads its input, and one that fills standard error first, end.
-            System.Threading.Tasks.Task<InfoRetString> cat = System.Threading.Tasks.Task.Run(() => tasks.Execute(mac, "cat", "", new[] { "typed" }));
+            Task<InfoRetString> cat = Task.Run(() => tasks.Execute(mac, "cat", "", new[] { "typed" }));
             Assert.True(cat.Wait(10000));
             Assert.Equal("typed", cat.Result.retVar);
-            System.Threading.Tasks.Task<InfoRetString> noisy = System.Threading.Tasks.Task.Run(() => tasks.Execute(mac, "sh", "-c \"head -c 200000 /dev/zero >&2; echo done\"", null));
+            Task<InfoRetString> noisy = Task.Run(() => tasks.Execute(mac, "sh", "-c \"head -c 200000 /dev/zero >&2; echo done\"", null));
             Assert.True(noisy.Wait(10000));
             Assert.Equal("done", noisy.Result.retVar);
             Assert.False(new VFS().FileExist(mac, "process./no/such/program").retVar);

@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -504,7 +505,7 @@ namespace Pelmevel.Base
                     {
                         // Standard error is read beside standard output, and the input is written
                         // and closed first, so neither side waits on the other.
-                        System.Threading.Tasks.Task<string> error = process.StandardError.ReadToEndAsync();
+                        Task<string> error = process.StandardError.ReadToEndAsync();
                         if (input != null)
                         {
                             for (int pos = 0; pos < input.Length; pos++)
