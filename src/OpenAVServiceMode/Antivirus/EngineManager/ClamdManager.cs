@@ -51,7 +51,7 @@ namespace OpenAVServiceMode.Antivirus.EngineManager
         active = false;
         p = clamd;
       }
-      new ClamStat().Reset1();
+      new ClamStat().Shutdown();
       try
       {
         if (p != null && !p.WaitForExit(10000)) p.Kill();
@@ -72,7 +72,7 @@ namespace OpenAVServiceMode.Antivirus.EngineManager
           if (!watching) return;
           if (clamd == null || clamd.HasExited) clamd = Run();
         }
-        bool online = stat.isClamdOnline1();
+        bool online = stat.isClamdAnswering();
         lock (locker)
           active = watching && online;
         Thread.Sleep(1000);

@@ -17,7 +17,7 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
     {
       clamd = new ClamdClient("127.0.0.1", Module.PortClamd());
     }
-    public InfoRet Reset1()
+    public InfoRet Shutdown()
     {
       try
       {
@@ -26,7 +26,7 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
       }
       catch (Exception e)
       {
-        return new InfoRet(ClassName, "Reset", e.Message, false);
+        return new InfoRet(ClassName, "Shutdown", e.Message, false);
       }
     }
     public InfoRet Reset()
@@ -55,12 +55,11 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
       }
       return new InfoRet();
     }
-    public bool isClamdOnline1()
+    public bool isClamdAnswering()
     {
       try
       {
-        bool R = clamd.Ping();
-        return R;
+        return clamd.Ping();
       }
       catch (Exception)
       {
@@ -77,10 +76,10 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
     /// </summary>
     public bool isClamdOnline(int limitError)
     {
-      string S = string.Empty;
+      string stats = string.Empty;
       try
       {
-        S = clamd.Stats();
+        stats = clamd.Stats();
       }
       catch (Exception e)
       {
@@ -89,7 +88,7 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
       }
       int connections = 0;
       bool att_max_sistema = false;
-      ArrayString ars = new ArrayString(S, "\n");
+      ArrayString ars = new ArrayString(stats, "\n");
       for (int i = 0; i < ars.Size(); i++)
       {
         string line = ars.Get(i).Trim();
