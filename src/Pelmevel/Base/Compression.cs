@@ -15,7 +15,7 @@ namespace Pelmevel.Base  {
 			ExtLibs=new External();
 		 }
 
-		private string SantizePath(string path){
+		private string SanitizePath(string path){
 			if (path.StartsWith("/")) path=path.Substring(1);
 			return path.Replace('/','\\');
 		 }
@@ -24,7 +24,7 @@ namespace Pelmevel.Base  {
 		/// Embedded quotes are removed so a path cannot break out of its quoted argument.
 		/// </summary>
 		private string QuotePath(string path){
-			return "\""+SantizePath(path).Replace("\"","")+"\"";
+			return "\""+SanitizePath(path).Replace("\"","")+"\"";
 		 }
 
 		public InfoRet Compress(MAC mac,InfoTransfert IT,string srcFolder,string outputFile){

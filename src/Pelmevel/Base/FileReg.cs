@@ -13,18 +13,18 @@ namespace Pelmevel.Base
         }
         public bool Competentie(string path)
         {
-            path = SantizePath(path);
+            path = SanitizePath(path);
             return path.StartsWith("HK");
         }
         public InfoRetLong FileDate(MAC mac, String path)
         {
-            path = SantizePath(path);
+            path = SanitizePath(path);
             return new InfoRetLong(0);
         }
 
         public InfoRetBool FileExist(MAC mac, String path)
         {
-            path = SantizePath(path);
+            path = SanitizePath(path);
             return Exist(mac, path, false, true);
         }
 
@@ -48,13 +48,13 @@ namespace Pelmevel.Base
 
         public InfoRetLong FileSize(MAC mac, String path)
         {
-            path = SantizePath(path);
+            path = SanitizePath(path);
             return new InfoRetLong(FileGet(path).Length);
         }
 
         public InfoRet FolderMake(MAC mac, String path)
         {
-            path = SantizePath(path);
+            path = SanitizePath(path);
             String[] s = PathSplit(path);
 
             RegistryKey key = GetRegistryKey(s[0]);
@@ -78,13 +78,13 @@ namespace Pelmevel.Base
 
         public InfoRetBool FolderExist(MAC mac, String path)
         {
-            path = SantizePath(path);
+            path = SanitizePath(path);
             return Exist(mac, path, true, false);
         }
 
         public ArrayString FolderList(MAC mac, InfoTransfert IT, String path, bool folders, bool files)
         {
-            path = SantizePath(path);
+            path = SanitizePath(path);
 
             IT.SetStart();
 
@@ -145,7 +145,7 @@ namespace Pelmevel.Base
 
         public InfoRet FileRename(MAC mac, String path, String s)
         {
-            path = SantizePath(path);
+            path = SanitizePath(path);
             InfoRet a = FileCopy(mac, path, s);
             if (a.noFault())
             {
@@ -168,21 +168,21 @@ namespace Pelmevel.Base
 
         public InfoRet FileSet(MAC mac, String path, String s)
         {
-            path = SantizePath(path);
+            path = SanitizePath(path);
 
             return FileSetObject(path, s, RegistryValueKind.String);
         }
 
         public InfoRet FileSet(MAC mac, String path, int s)
         {
-            path = SantizePath(path);
+            path = SanitizePath(path);
 
             return FileSetObject(path, s, RegistryValueKind.DWord);
         }
 
         public InfoRet FileAppend(MAC mac, String path, String s)
         {
-            path = SantizePath(path);
+            path = SanitizePath(path);
             String s2 = FileGet(path);
             s2 += s;
             return FileSet(mac, path, s2);
@@ -190,13 +190,13 @@ namespace Pelmevel.Base
 
         public bool FileSet(MAC mac, String path, byte[] s)
         {
-            path = SantizePath(path);
+            path = SanitizePath(path);
 
             return FileSetObject(path, s, RegistryValueKind.Binary).noFault();
         }
         public GeneralProposeOutputStream FileSetStream(MAC mac, String path)
         {
-            path = SantizePath(path);
+            path = SanitizePath(path);
             return null;
         }
         private InfoRet FileSetObject(String path, Object o, Microsoft.Win32.RegistryValueKind keyType)
@@ -262,13 +262,13 @@ namespace Pelmevel.Base
 
         public GeneralProposeInputStream FileGetStream(MAC mac, String path)
         {
-            path = SantizePath(path);
+            path = SanitizePath(path);
             return new StreamReaderVariable(FileGet(path));
         }
 
         public InfoRet FileKill(MAC mac, String path)
         {
-            path = SantizePath(path);
+            path = SanitizePath(path);
             String[] s = PathSplit(path);
 
             RegistryKey key = GetRegistryKey(s[0]);
@@ -352,7 +352,7 @@ namespace Pelmevel.Base
         {
             return new InfoRetString("");
         }
-        private String SantizePath(String path)
+        private String SanitizePath(String path)
         {
             if (path.StartsWith("/reg/"))
                 return path.Substring(5);

@@ -234,7 +234,7 @@ namespace Pelmevel.osintegration  {
 	    /// Turns "/a/b.exe" into "a\b.exe": one leading slash is removed, then every slash becomes
 	    /// a backslash.
 	    /// </summary>
-	    public string SantizePath(string path){
+	    public string SanitizePath(string path){
 	        if (path.StartsWith("/")) path=path.Substring(1);
 	        return path.Replace('/','\\');
 	    }
