@@ -165,7 +165,7 @@ namespace MultiAntivirusSingleUse
 
         private void FormScheduler_Load(object sender, EventArgs e)
         {
-            // 1 to 1024 are the counts that SetMaxThread takes and InitMaxTHreads keeps across a
+            // 1 to 1024 are the counts that SetMaxThread takes and InitMaxThreads keeps across a
             // restart.
             for (int t = 1; t <= 1024; t++)
                 comboBoxMaxThreads.Items.Add(t);

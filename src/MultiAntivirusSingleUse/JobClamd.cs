@@ -17,14 +17,14 @@ namespace MultiAntivirusSingleUse
 
         public void Start()
         {
-            bool doStart;
+            bool started;
 
             lock (locker)
             {
-                doStart = alreadyStart;
+                started = alreadyStart;
             }
 
-            if (!doStart)
+            if (!started)
             {
                 lock (locker)
                 {

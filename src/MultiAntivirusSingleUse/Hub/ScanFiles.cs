@@ -20,28 +20,28 @@ namespace MultiAntivirusSingleUse.Hub
         static Pelmevel.Base.ArrayString scanOnlyExtension = new Pelmevel.Base.ArrayString();
         static Pelmevel.Base.InfoTransfertConsole info = new Pelmevel.Base.InfoTransfertConsole();
 
-        static bool runninGetTree = false;
-        static bool runninScan = false;
+        static bool runningGetTree = false;
+        static bool runningScan = false;
         static bool endScan = false;
 
         public bool isRunningGetTree()
         {
-            bool istit;
+            bool isit;
             lock (locker)
             {
-                istit = runninGetTree;
+                isit = runningGetTree;
             }
-            return istit;
+            return isit;
         }
 
         public bool isRunningScan()
         {
-            bool istit;
+            bool isit;
             lock (locker)
             {
-                istit = runninScan;
+                isit = runningScan;
             }
-            return istit;
+            return isit;
         }
 
         /// <summary>
@@ -141,7 +141,7 @@ namespace MultiAntivirusSingleUse.Hub
             ArrayString list = new ArrayString();
             lock (locker)
             {
-                runninGetTree = true;
+                runningGetTree = true;
                 // Job works on its own copy of the filter, so a later Start cannot change it in
                 // the middle of a walk.
                 scanOnlyExtensionlc.Add(scanOnlyExtension);
@@ -162,8 +162,8 @@ namespace MultiAntivirusSingleUse.Hub
                 // holds the previous run's value.
                 tot = list.Size();
                 localTot = tot;
-                runninGetTree = false;
-                runninScan = true;
+                runningGetTree = false;
+                runningScan = true;
             }
 
             // Walking backwards lets list.Kill(i) drop the last item without shifting lower
@@ -194,7 +194,7 @@ namespace MultiAntivirusSingleUse.Hub
             {
                 // Setting index to localTot makes progress read complete, for example 5/5.
                 index = localTot;
-                runninScan = false;
+                runningScan = false;
                 endScan = true;
             }
         }

@@ -34,13 +34,13 @@ namespace MultiAntivirusSingleUse.Hub
 
         public void Add(string url)
         {
-            bool emptyOld;
+            bool startSender;
 
             lock (urls)
             {
                 // No sender runs while the flag is down, even when the queue looks empty
                 // because a sender took it.
-                emptyOld = !sending;
+                startSender = !sending;
                 sending = true;
 
                 urls.Add(url);
@@ -48,7 +48,7 @@ namespace MultiAntivirusSingleUse.Hub
 
             // Only the Add that finds no sender running starts a sender thread. Later adds are
             // picked up by that thread's loop instead of starting another.
-            if (emptyOld)
+            if (startSender)
             {
                 System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ThreadStart(Job));
                 thread.Start();

@@ -102,11 +102,11 @@ namespace OpenAVServiceMode.Antivirus
         {
             bool _r = false;
 
-            // The accepted range is 1 to 1024, the same range InitMaxTHreads keeps on the next
+            // The accepted range is 1 to 1024, the same range InitMaxThreads keeps on the next
             // load.
             if (t > 0 && t < 1025)
             {
-                lock (maxtheadLocker)
+                lock (maxThreadLocker)
                 {
                     maxThreads = t;
                     if (saveit)
@@ -130,15 +130,15 @@ namespace OpenAVServiceMode.Antivirus
         public static int GetMaxThread()
         {
             int _r;
-            lock (maxtheadLocker)
+            lock (maxThreadLocker)
             {
                 _r= maxThreads;
             }
             // Zero means Start has not run yet, so the limit is loaded lazily on first use.
             if (_r == 0)
             {
-                InitMaxTHreads();
-                lock (maxtheadLocker)
+                InitMaxThreads();
+                lock (maxThreadLocker)
                 {
                     _r = maxThreads;
                 }
@@ -177,11 +177,11 @@ namespace OpenAVServiceMode.Antivirus
             cacheAcceptFolder = _scodb.GetStartWith("AFL:", false);
             cacheAcceptExtension = _scodb.GetStartWith("AEX:", false);
 
-            InitMaxTHreads();
+            InitMaxThreads();
         }
-        private static void InitMaxTHreads()
+        private static void InitMaxThreads()
         {
-            lock (maxtheadLocker)
+            lock (maxThreadLocker)
             {
                 // The default is three threads per processor, so 4 cores give 12.
                 ConfFile _conf = new ConfFile(Module.LocalPath("conf/openav/threads"), (Environment.ProcessorCount * 3));
@@ -514,9 +514,9 @@ namespace OpenAVServiceMode.Antivirus
 
             if (_job != null)
             {
-                Thread _job1 = new Thread(new ThreadStart(ThreadScan));
-                _job1.IsBackground = true;
-                _job1.Start();
+                Thread _thread = new Thread(new ThreadStart(ThreadScan));
+                _thread.IsBackground = true;
+                _thread.Start();
             }
         }
 
@@ -758,6 +758,6 @@ namespace OpenAVServiceMode.Antivirus
         }
 
         private static int runningThreads = 0;
-        private static readonly object maxtheadLocker = new object();
+        private static readonly object maxThreadLocker = new object();
     }
 }
