@@ -44,12 +44,12 @@ namespace OpenAVServiceMode.Precognitive
             return cisVirus;
         }
 
-        public InfoRet Scan(OpenAVServiceMode.Antivirus.ScanRequestInterface path)
+        public InfoRet Scan(OpenAVServiceMode.Antivirus.ScanRequestInterface FileToScan)
         {
 
-            if (path.isScanFile())
+            if (FileToScan.isScanFile())
             {
-                InfoRet r = AskServer(path.PathGet());
+                InfoRet r = AskServer(FileToScan.PathGet());
                 if (!r.noFault())
                 {
                    return new InfoRet(ClassName, "Scan", r);
@@ -61,20 +61,20 @@ namespace OpenAVServiceMode.Precognitive
 
         public InfoRet AskServer(string path)
         {
-            RndCode s = new RndCode();
+            RndCode rnd = new RndCode();
             
             PrecognitiveConf conf = new PrecognitiveConf();
             string url;
-            string ios = conf.GetIpServer();
+            string ipServer = conf.GetIpServer();
             string tlsOption = "";
 
-            if (ios.Length == 0)
+            if (ipServer.Length == 0)
             {
                 url = "https://www.avlab.example/vhosts/web/apiav.php";
             }
             else
             {
-                url = "https://" + ios + "/gui/vhosts/openav/apiav.php";
+                url = "https://" + ipServer + "/gui/vhosts/openav/apiav.php";
                 tlsOption = "-k ";
             }
 
@@ -84,7 +84,7 @@ namespace OpenAVServiceMode.Precognitive
                 {
                     Process p = new Process();
                     p.StartInfo.FileName = "curl";
-                    p.StartInfo.Arguments = tlsOption + "--data \"CMD=file.scan\" --data \"APPRND=" + s.Code() +
+                    p.StartInfo.Arguments = tlsOption + "--data \"CMD=file.scan\" --data \"APPRND=" + rnd.Code() +
                                             "\" --data \"FILE=" + EscapeArgument(path) + "\" \"" + EscapeArgument(url) + "\"";
                     p.StartInfo.UseShellExecute = false;
                     p.StartInfo.RedirectStandardOutput = true;

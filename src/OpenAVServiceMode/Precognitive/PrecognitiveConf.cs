@@ -8,17 +8,17 @@ namespace OpenAVServiceMode.Precognitive
 
         public string GetIpServer()
         {
-            return iperver;
+            return ipServer;
         }
 
         public InfoRet IpServerSet(string ip)
         {
-            iperver = ip;
+            ipServer = ip;
             return new InfoRet();
         }
 
         private static bool cisenabled = false;
-        private static string iperver = "";
+        private static string ipServer = "";
 
         public bool EnableGet()
         {

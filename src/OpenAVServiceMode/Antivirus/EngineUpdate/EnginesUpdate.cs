@@ -32,9 +32,9 @@ namespace OpenAVServiceMode.Antivirus.EngineUpdate
 
     public InfoRet UpdateNowAndReturn(MAC mac)
     {
-      string sJ = string.Empty;
+      string faults = string.Empty;
       InfoRet iR = null;
-      byte J = 0;
+      byte failures = 0;
       // Runs every engine even after one fails, so a single fault does not stop the others from
       // updating.
       for (byte I = 0; I < engines.Count; I++)
@@ -42,20 +42,20 @@ namespace OpenAVServiceMode.Antivirus.EngineUpdate
         iR = engines[I].UpdateNowAndReturn(mac);
         if (!iR.noFault())
         {
-          J++;
-          if (sJ.Length == 0)
-            sJ += iR.getFault();
+          failures++;
+          if (faults.Length == 0)
+            faults += iR.getFault();
           else
-            sJ += "\n" + iR.getFault();
+            faults += "\n" + iR.getFault();
         }
       }
       // One failure passes that engine's InfoRet on unchanged; two or more are merged into one
       // message, one fault per line.
-      if (J == 0)
+      if (failures == 0)
         return new InfoRet();
-      else if (J == 1)
+      else if (failures == 1)
         return new InfoRet(ClassName, "UpdateNowAndReturn", iR);
-      return new InfoRet(ClassName, "UpdateNowAndReturn", sJ, false);
+      return new InfoRet(ClassName, "UpdateNowAndReturn", faults, false);
     }
     /// <summary>
     /// Reports the first engine with a nonzero percent, so while engines run one after another it

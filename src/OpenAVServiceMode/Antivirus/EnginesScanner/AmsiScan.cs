@@ -59,22 +59,22 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
       }
 
     }
-    public InfoRet Scan(ScanRequestInterface path)
+    public InfoRet Scan(ScanRequestInterface FileToScan)
     {
-      AntiMalwareScanInterface r = new AntiMalwareScanInterface();
+      AntiMalwareScanInterface amsi = new AntiMalwareScanInterface();
       cisVirus = false;
 
-      if (path.isScanFile())
+      if (FileToScan.isScanFile())
       {
         // A file that does not exist is skipped, and the method still returns success.
-        if (IsFileExist(path.PathGet()))
+        if (IsFileExist(FileToScan.PathGet()))
         {
           try
           {
             // The whole file is read into memory before the scan, so memory use grows with file
             // size.
-            byte[] buffer = File.ReadAllBytes(path.PathGet());
-            cisVirus = r.CallAntimalwareScanInterface(buffer);
+            byte[] buffer = File.ReadAllBytes(FileToScan.PathGet());
+            cisVirus = amsi.CallAntimalwareScanInterface(buffer);
           }
           catch (Exception e)
           {
@@ -82,11 +82,11 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
           }
         }
       }
-      else if (path.isScanString())
+      else if (FileToScan.isScanString())
       {
         try
         {
-          cisVirus = r.CallAntimalwareScanInterface(path.StringGet());
+          cisVirus = amsi.CallAntimalwareScanInterface(FileToScan.StringGet());
         }
         catch (Exception e)
         {

@@ -84,14 +84,14 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
     public InfoRet Scan(ScanRequestInterface FileToScan)
     {
       ret = string.Empty;
-      bool r;
+      bool isLocal;
       lock (locker)
       {
         // Only the loopback address uses the local path; any other host goes through the Clamson
         // client.
-        r = ClamIp.CompareTo("127.0.0.1") == 0;
+        isLocal = ClamIp.CompareTo("127.0.0.1") == 0;
       }
-      if (r)
+      if (isLocal)
       {
         return LocalScan(FileToScan);
       }

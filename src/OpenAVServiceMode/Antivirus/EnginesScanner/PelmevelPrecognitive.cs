@@ -66,39 +66,39 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
     /// Accepts both backslash paths and slash paths starting with "/C:/"; the check is
     /// case-sensitive, so "c:\windows\" does not match.
     /// </summary>
-    public bool IsSpecialPath(ScanRequestInterface path)
+    public bool IsSpecialPath(ScanRequestInterface FileToScan)
     {
-      if (path.PathGet().StartsWith("/"))
+      if (FileToScan.PathGet().StartsWith("/"))
       {
-        if (path.PathGet().StartsWith("/C:/Program Files/") || path.PathGet().StartsWith("/C:/Program Files (x86)/"))
+        if (FileToScan.PathGet().StartsWith("/C:/Program Files/") || FileToScan.PathGet().StartsWith("/C:/Program Files (x86)/"))
           return true;
-        if (path.PathGet().StartsWith("/C:/Windows/"))
+        if (FileToScan.PathGet().StartsWith("/C:/Windows/"))
           return true;
       }
       else
       {
-        if (path.PathGet().StartsWith("C:\\Program Files\\") || path.PathGet().StartsWith("C:\\Program Files (x86)\\"))
+        if (FileToScan.PathGet().StartsWith("C:\\Program Files\\") || FileToScan.PathGet().StartsWith("C:\\Program Files (x86)\\"))
           return true;
-        if (path.PathGet().StartsWith("C:\\Windows\\"))
+        if (FileToScan.PathGet().StartsWith("C:\\Windows\\"))
           return true;
       }
       return false;
 
     }
-    public InfoRet Scan(ScanRequestInterface path)
+    public InfoRet Scan(ScanRequestInterface FileToScan)
     {
       isvirusBat = false;
       issuspectBat = false;
       virusname = "";
-      if (path.isScanFile())
+      if (FileToScan.isScanFile())
       {
-        InfoRetLong iRet = vfs.FileSize(mac, path.PathGet());
+        InfoRetLong iRet = vfs.FileSize(mac, FileToScan.PathGet());
         if (iRet.noFault())
         {
-          string tmp = path.PathGet().ToLower();
-          if (tmp.EndsWith(".bat") || tmp.EndsWith(".ps") || tmp.EndsWith(".ps1") || tmp.EndsWith(".vbs"))
+          string lowerPath = FileToScan.PathGet().ToLower();
+          if (lowerPath.EndsWith(".bat") || lowerPath.EndsWith(".ps") || lowerPath.EndsWith(".ps1") || lowerPath.EndsWith(".vbs"))
           {
-            InfoRetString iRS = vfs.FileGet(mac, path.PathGet());
+            InfoRetString iRS = vfs.FileGet(mac, FileToScan.PathGet());
             if (iRS.noFault())
             {
               if (EnginePelmevel.batch.ScanBatch.isVirus(ref iRS.retVar))
@@ -106,7 +106,7 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
                 isvirusBat = true;
                 virusname = EnginePelmevel.batch.ScanBatch.GetVirus(ref iRS.retVar);
                 // Under Program Files or Windows a virus match is downgraded to suspicious only.
-                if (IsSpecialPath(path))
+                if (IsSpecialPath(FileToScan))
                 {
                   isvirusBat = false;
                   issuspectBat = true;
@@ -119,15 +119,15 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
               }
             }
           }
-          if (tmp.EndsWith(".js"))
+          if (lowerPath.EndsWith(".js"))
           {
-            InfoRetString iRS = vfs.FileGet(mac, path.PathGet());
+            InfoRetString iRS = vfs.FileGet(mac, FileToScan.PathGet());
             if (iRS.noFault())
               if (EnginePelmevel.javascript.ScanJavaScript.IsVirus(ref iRS.retVar))
               {
                 isvirusBat = true;
                 virusname = EnginePelmevel.javascript.ScanJavaScript.GetVirusName(ref iRS.retVar);
-                if (IsSpecialPath(path))
+                if (IsSpecialPath(FileToScan))
                 {
                   isvirusBat = false;
                   issuspectBat = true;
@@ -138,7 +138,7 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
           // marked as a virus; .js files are not included.
           if (iRet.retVar > (512 * 1024))
           {
-            if (IsBigBatchToRemove() && (tmp.EndsWith(".bat") || tmp.EndsWith(".ps") || tmp.EndsWith(".ps1") || tmp.EndsWith(".vbs")))
+            if (IsBigBatchToRemove() && (lowerPath.EndsWith(".bat") || lowerPath.EndsWith(".ps") || lowerPath.EndsWith(".ps1") || lowerPath.EndsWith(".vbs")))
             {
               if (!isvirusBat)
               {
@@ -150,14 +150,14 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
         }
 
       }
-      else if (path.isScanString())
+      else if (FileToScan.isScanString())
       {
         // For strings, the extension comes from the request, and only values ending in "js" are
         // scanned.
-        string tmp = path.ExtensionGet();
-        if (tmp.EndsWith("js"))
+        string extension = FileToScan.ExtensionGet();
+        if (extension.EndsWith("js"))
         {
-          string code = path.StringGet();
+          string code = FileToScan.StringGet();
           if (EnginePelmevel.javascript.ScanJavaScript.IsVirus(ref code))
           {
             isvirusBat = true;

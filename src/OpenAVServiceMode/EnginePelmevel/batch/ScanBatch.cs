@@ -21,119 +21,119 @@ namespace OpenAVServiceMode.EnginePelmevel.batch
 
         private ArrayString OperationDisk()
         {
-            ArrayString f1 = new ArrayString();
-            f1.Add(".GetDrive");
-            return f1;
+            ArrayString operations = new ArrayString();
+            operations.Add(".GetDrive");
+            return operations;
         }
 
         private ArrayString OperationDecode()
         {
-            ArrayString f1 = new ArrayString();
-            f1.Add("certutil&&-decode");
-            f1.Add("FromBase64String");
-            return f1;
+            ArrayString operations = new ArrayString();
+            operations.Add("certutil&&-decode");
+            operations.Add("FromBase64String");
+            return operations;
         }
 
         private ArrayString OperationPower()
         {
-            ArrayString f1 = new ArrayString();
-            f1.Add("shutdown");
-            f1.Add("reboot");
-            f1.Add("poweroff");
-            return f1;
+            ArrayString operations = new ArrayString();
+            operations.Add("shutdown");
+            operations.Add("reboot");
+            operations.Add("poweroff");
+            return operations;
         }
         private ArrayString OperationVBS()
         {
-            ArrayString f1 = new ArrayString();
-            f1.Add(".vbs");
-            return f1;
+            ArrayString operations = new ArrayString();
+            operations.Add(".vbs");
+            return operations;
         }
 
         private ArrayString OperationWrite()
         {
-            ArrayString f1 = new ArrayString();
-            f1.Add("fwrite");
-            f1.Add("ren");
-            f1.Add("Out-File");
-            f1.Add(".WriteLine");
-            f1.Add(".Move");
-            f1.Add(".MoveFile");
-            f1.Add(".CreateTextFile");
-            return f1;
+            ArrayString operations = new ArrayString();
+            operations.Add("fwrite");
+            operations.Add("ren");
+            operations.Add("Out-File");
+            operations.Add(".WriteLine");
+            operations.Add(".Move");
+            operations.Add(".MoveFile");
+            operations.Add(".CreateTextFile");
+            return operations;
         }
 
         private ArrayString OperationDelete()
         {
-            ArrayString f1 = new ArrayString();
-            f1.Add("del ");
-            f1.Add(".DeleteFile");
-            return f1;
+            ArrayString operations = new ArrayString();
+            operations.Add("del ");
+            operations.Add(".DeleteFile");
+            return operations;
         }
 
         private ArrayString OperationAttribute()
         {
-            ArrayString f1 = new ArrayString();
-            f1.Add("attrib ");
-            return f1;
+            ArrayString operations = new ArrayString();
+            operations.Add("attrib ");
+            return operations;
         }
 
         private ArrayString OperationSecurity()
         {
-            ArrayString f1 = new ArrayString();
-            f1.Add("netsh&&firewall");
-            return f1;
+            ArrayString operations = new ArrayString();
+            operations.Add("netsh&&firewall");
+            return operations;
         }
 
         private ArrayString OperationProcess()
         {
-            ArrayString f1 = new ArrayString();
-            f1.Add("taskkill");
-            f1.Add("Get-ProcAddress");
-            f1.Add("Get-DelegateType");
-            f1.Add("OpenProcess");
-            f1.Add("GetProcAddress");
-            f1.Add("GetProcAddressEx");
-            f1.Add("GetProcAddressA");
-            f1.Add("VirtualAllocEx");
-            f1.Add("VirtualAlloc");
-            f1.Add("WriteProcessMemory");
-            f1.Add("GetDelegateForFunctionPointer");
-            f1.Add("CloseHandle");
-            f1.Add("RtlCreateUserThread");
-            f1.Add("LoadLibraryA");
-            f1.Add("LoadLibrary");
-            f1.Add(".Modules");
-            f1.Add("OpenThreadToken");
-            f1.Add("NtCreateThreadEx");
-            f1.Add("NtCreateThread");
-            f1.Add("Win32_Process");
+            ArrayString operations = new ArrayString();
+            operations.Add("taskkill");
+            operations.Add("Get-ProcAddress");
+            operations.Add("Get-DelegateType");
+            operations.Add("OpenProcess");
+            operations.Add("GetProcAddress");
+            operations.Add("GetProcAddressEx");
+            operations.Add("GetProcAddressA");
+            operations.Add("VirtualAllocEx");
+            operations.Add("VirtualAlloc");
+            operations.Add("WriteProcessMemory");
+            operations.Add("GetDelegateForFunctionPointer");
+            operations.Add("CloseHandle");
+            operations.Add("RtlCreateUserThread");
+            operations.Add("LoadLibraryA");
+            operations.Add("LoadLibrary");
+            operations.Add(".Modules");
+            operations.Add("OpenThreadToken");
+            operations.Add("NtCreateThreadEx");
+            operations.Add("NtCreateThread");
+            operations.Add("Win32_Process");
 
-            return f1;
+            return operations;
         }
 
 
         private ArrayString OperationProcessMostCommon()
         {
-            ArrayString f1 = new ArrayString();
-            f1.Add("Invoke");
-            return f1;
+            ArrayString operations = new ArrayString();
+            operations.Add("Invoke");
+            return operations;
         }
 
 
         private ArrayString OperationPortScan()
         {
-            ArrayString f1 = new ArrayString();
-            f1.Add("netsh&&firewall");
-            return f1;
+            ArrayString operations = new ArrayString();
+            operations.Add("netsh&&firewall");
+            return operations;
         }
 
         private ArrayString OperationReg()
         {
-            ArrayString f1 = new ArrayString();
-            f1.Add("REG");
-            f1.Add("HKLM");
-            f1.Add("HKEY");
-            return f1;
+            ArrayString operations = new ArrayString();
+            operations.Add("REG");
+            operations.Add("HKLM");
+            operations.Add("HKEY");
+            return operations;
         }
 
         public void Start()
@@ -153,7 +153,7 @@ namespace OpenAVServiceMode.EnginePelmevel.batch
                 if (!AllowWindowsSecDisable()) deny.Add(OperationSecurity());
                 if (!AllowProcess()) deny.Add(OperationProcess());
                 if (!AllowProcessCommon()) deny.Add(OperationProcessMostCommon());
-                if (!AllowPoerscan()) deny.Add(OperationPortScan());
+                if (!AllowPortscan()) deny.Add(OperationPortScan());
                 if (!AllowReg()) deny.Add(OperationReg());
             }
             lock (suspect)
@@ -176,12 +176,12 @@ namespace OpenAVServiceMode.EnginePelmevel.batch
                 if (AllowWindowsSecDisable()) suspect.Add(OperationSecurity());
                 if (AllowProcess()) suspect.Add(OperationProcess());
                 if (AllowProcessCommon()) suspect.Add(OperationProcessMostCommon());
-                if (AllowPoerscan()) suspect.Add(OperationPortScan());
+                if (AllowPortscan()) suspect.Add(OperationPortScan());
                 if (AllowReg()) suspect.Add(OperationReg());
             }
         }
 
-        public bool AllowPoerscan()
+        public bool AllowPortscan()
         {
             return false;
         }
@@ -242,20 +242,20 @@ namespace OpenAVServiceMode.EnginePelmevel.batch
 
         private static void FixIfNecessary()
         {
-            bool f;
+            bool empty;
 
             lock (deny)
             {
-                f = deny.isEmpty();
+                empty = deny.isEmpty();
             }
 
-            if (f)
+            if (empty)
             {
                 lock (suspect)
                 {
-                    f = suspect.isEmpty();
+                    empty = suspect.isEmpty();
                 }
-                if (f)
+                if (empty)
                 {
                     new ScanBatch().Start();
 
@@ -272,13 +272,13 @@ namespace OpenAVServiceMode.EnginePelmevel.batch
                 {
                     if (deny.Get(i).Contains("&&"))
                     {
-                        bool f = true;
-                        var underby = new ArrayString(deny.Get(i), "&&");
-                        for (int j = 0; j < underby.Size() & f; j++)
+                        bool allFound = true;
+                        var parts = new ArrayString(deny.Get(i), "&&");
+                        for (int j = 0; j < parts.Size() & allFound; j++)
                         {
-                            if (!bat.Contains(underby.Get(j))) f = false;
+                            if (!bat.Contains(parts.Get(j))) allFound = false;
                         }
-                        if (f) return true;
+                        if (allFound) return true;
                     }
                     else if (bat.Contains(deny.Get(i)))
                     {
@@ -300,13 +300,13 @@ namespace OpenAVServiceMode.EnginePelmevel.batch
                 {
                     if (deny.Get(i).Contains("&&"))
                     {
-                        bool f = true;
-                        var underby = new ArrayString(deny.Get(i), "&&");
-                        for (int j = 0; j < underby.Size() & f; j++)
+                        bool allFound = true;
+                        var parts = new ArrayString(deny.Get(i), "&&");
+                        for (int j = 0; j < parts.Size() & allFound; j++)
                         {
-                            if (!bat.Contains(underby.Get(j))) f = false;
+                            if (!bat.Contains(parts.Get(j))) allFound = false;
                         }
-                        if (f) return deny.Get(i);
+                        if (allFound) return deny.Get(i);
                     }
                     else if (bat.Contains(deny.Get(i)))
                     {
@@ -328,13 +328,13 @@ namespace OpenAVServiceMode.EnginePelmevel.batch
                 {
                     if (suspect.Get(i).Contains("&&"))
                     {
-                        bool f = true;
-                        var underby = new ArrayString(suspect.Get(i), "&&");
-                        for (int j = 0; j < underby.Size() & f; j++)
+                        bool allFound = true;
+                        var parts = new ArrayString(suspect.Get(i), "&&");
+                        for (int j = 0; j < parts.Size() & allFound; j++)
                         {
-                            if (!bat.Contains(underby.Get(j))) f = false;
+                            if (!bat.Contains(parts.Get(j))) allFound = false;
                         }
-                        if (f) return true;
+                        if (allFound) return true;
                     }
                     else if (bat.Contains(suspect.Get(i)))
                     {
@@ -356,13 +356,13 @@ namespace OpenAVServiceMode.EnginePelmevel.batch
                 {
                     if (suspect.Get(i).Contains("&&"))
                     {
-                        bool f = true;
-                        var underby = new ArrayString(suspect.Get(i), "&&");
-                        for (int j = 0; j < underby.Size() & f; j++)
+                        bool allFound = true;
+                        var parts = new ArrayString(suspect.Get(i), "&&");
+                        for (int j = 0; j < parts.Size() & allFound; j++)
                         {
-                            if (!bat.Contains(underby.Get(j))) f = false;
+                            if (!bat.Contains(parts.Get(j))) allFound = false;
                         }
-                        if (f) return suspect.Get(i);
+                        if (allFound) return suspect.Get(i);
                     }
                     else if (bat.Contains(suspect.Get(i)))
                     {
