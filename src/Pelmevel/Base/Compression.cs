@@ -34,25 +34,25 @@ namespace Pelmevel.Base  {
 				return new InfoRet(ClassName,"Compress","Empty or null destination path",true);
 
 			IT.SetOperationName("Compression package");
-			InfoRetBool IRB11=vfs.FolderExist(mac,srcFolder);
-			if (IRB11.noFault()){
-				if (IRB11.retVar){
+			InfoRetBool IRBFolder=vfs.FolderExist(mac,srcFolder);
+			if (IRBFolder.noFault()){
+				if (IRBFolder.retVar){
 			 		if (!srcFolder.EndsWith("/")) srcFolder+="/";
 			 		srcFolder+="*";
 				}
 			} else
-				return new InfoRet(ClassName,"Compress","Unable to detect if source folder exist ["+srcFolder+"]",IRB11);
+				return new InfoRet(ClassName,"Compress","Unable to detect if source folder exist ["+srcFolder+"]",IRBFolder);
 
 			FileTask FT=new FileTask();
 			InfoRetString IRS=FT.Execute(mac,"7za.exe","a "+QuotePath(outputFile)+" "+QuotePath(srcFolder),null);
 			if (IRS.noFault()){
 				// A clean shell run is not trusted alone; the archive must exist afterwards.
-				InfoRetBool IRB1=vfs.FileExist(mac,outputFile);
-				if (IRB1.noFault()){
-					if (IRB1.retVar)  return new InfoRet();
+				InfoRetBool IRBOutput=vfs.FileExist(mac,outputFile);
+				if (IRBOutput.noFault()){
+					if (IRBOutput.retVar)  return new InfoRet();
 					else return new InfoRet(ClassName,"Compress","Output file not found ["+outputFile+"] command ["+IRS.retVar+"]",true);
 				} else
-					return new InfoRet(ClassName,"Compress","Unable to detect if exist output file ["+outputFile+"] command ["+IRS.retVar+"]",IRB1);
+					return new InfoRet(ClassName,"Compress","Unable to detect if exist output file ["+outputFile+"] command ["+IRS.retVar+"]",IRBOutput);
 			} else return new InfoRet(ClassName,"Compress","Unable to shell ["+IRS.retVar+"]",IRS);
 		}
 		public InfoRet CompressFile(MAC mac,InfoTransfert IT,string srcfile,string outputFile){
@@ -85,12 +85,12 @@ namespace Pelmevel.Base  {
 			FileTask FT=new FileTask();
 			InfoRetString IRS=FT.Execute(mac,"7za.exe","a "+QuotePath(outputFile)+" "+srcFolder.ToString(),null);
 			if (IRS.noFault()){
-				InfoRetBool IRB1=vfs.FileExist(mac,outputFile);
-				if (IRB1.noFault()){
-					if (IRB1.retVar)  return new InfoRet();
+				InfoRetBool IRBOutput=vfs.FileExist(mac,outputFile);
+				if (IRBOutput.noFault()){
+					if (IRBOutput.retVar)  return new InfoRet();
 					else return new InfoRet(ClassName,"Compress","Output file not found ["+outputFile+"] command ["+IRS.retVar+"]",true);
 				} else
-					return new InfoRet(ClassName,"Compress","Unable to detect if exist output file ["+outputFile+"] command ["+IRS.retVar+"]",IRB1);
+					return new InfoRet(ClassName,"Compress","Unable to detect if exist output file ["+outputFile+"] command ["+IRS.retVar+"]",IRBOutput);
 			} else return new InfoRet(ClassName,"Compress","Unable to shell ["+IRS.retVar+"]",IRS);
 		}
 

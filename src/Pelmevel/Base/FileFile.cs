@@ -137,10 +137,10 @@ namespace Pelmevel.Base
                 {
                     path = SanitizePath(path);
                     // The folder goes back to the "/" form that FolderExist and FolderMake take.
-                    String path2 = "/" + System.IO.Path.GetDirectoryName(path);
-                    InfoRetBool b = FolderExist(mac, path2);
-                    if (path2 != null && path2.Length > 0 && !b.retVar)
-                        FolderMake(mac, path2);
+                    String folder = "/" + System.IO.Path.GetDirectoryName(path);
+                    InfoRetBool b = FolderExist(mac, folder);
+                    if (folder != null && folder.Length > 0 && !b.retVar)
+                        FolderMake(mac, folder);
 
                     using (FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write))
                     {
@@ -170,12 +170,12 @@ namespace Pelmevel.Base
                 {
                     path = SanitizePath(path);
                     // The folder goes back to the "/" form that FolderExist and FolderMake take.
-                    String path2 = "/" + System.IO.Path.GetDirectoryName(path);
-                    if (path2 != null && path2.Length > 0)
+                    String folder = "/" + System.IO.Path.GetDirectoryName(path);
+                    if (folder != null && folder.Length > 0)
                     {
-                        InfoRetBool b = FolderExist(mac, path2);
+                        InfoRetBool b = FolderExist(mac, folder);
                         if (!b.retVar)
-                            FolderMake(mac, path2);
+                            FolderMake(mac, folder);
                     }
 
                     return new StreamWriter(new FileStream(path, FileMode.Create, FileAccess.Write));
@@ -281,7 +281,7 @@ namespace Pelmevel.Base
                     DirectoryInfo[] DirArray = null;
                     int DNumber = 0;
                     int FNumber = 0;
-                    ArrayString BackSlash = new ArrayString();
+                    ArrayString names = new ArrayString();
 
                     try
                     {
@@ -299,7 +299,7 @@ namespace Pelmevel.Base
                         {
                             for (int j = 0; j < FileArray.Length; j++)
                             {
-                                BackSlash.Add(FileArray[j].Name);
+                                names.Add(FileArray[j].Name);
                                 IT.SetPercent(j, FileArray.Length);
                             }
                         }
@@ -308,7 +308,7 @@ namespace Pelmevel.Base
                         {
                             for (int j = 0; j < DirArray.Length; j++)
                             {
-                                BackSlash.Add(DirArray[j].Name);
+                                names.Add(DirArray[j].Name);
                                 IT.SetPercent(j, DirArray.Length);
                             }
                         }
@@ -318,7 +318,7 @@ namespace Pelmevel.Base
                         return new ArrayString(FileFile.ClassName, "FolderList", e.Message, false);
                     }
 
-                    return BackSlash;
+                    return names;
                 }
 
                 return new ArrayString();

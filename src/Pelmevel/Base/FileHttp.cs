@@ -187,15 +187,15 @@ namespace Pelmevel.Base
                             for (int k = Index[j] + 6; k < content.Length; k++)
                                 if (content[k] == '"')
                                 {
-                                    String copyPr = content.Substring(Index[j] + 6, k - Index[j] - 6);
+                                    String link = content.Substring(Index[j] + 6, k - Index[j] - 6);
 
-                                    if (copyPr.EndsWith("/") || copyPr.EndsWith("\\"))
+                                    if (link.EndsWith("/") || link.EndsWith("\\"))
                                     {
                                         if (folders)
-                                            AS.Add(copyPr);
+                                            AS.Add(link);
                                     }
                                     else if (files)
-                                            AS.Add(copyPr);
+                                            AS.Add(link);
 
                                     break;
                                 }
@@ -218,13 +218,13 @@ namespace Pelmevel.Base
         {
             System.Collections.Generic.List<int> intList = new System.Collections.Generic.List<int>();
 
-            int lastTrovato = -1;
+            int lastFound = -1;
 
             do
             {
-                lastTrovato = s.IndexOf(search, lastTrovato + 1);
-                if (lastTrovato != -1) intList.Add(lastTrovato);
-            } while (lastTrovato != -1);
+                lastFound = s.IndexOf(search, lastFound + 1);
+                if (lastFound != -1) intList.Add(lastFound);
+            } while (lastFound != -1);
 
             return intList.ToArray();
         }

@@ -92,7 +92,7 @@ namespace Pelmevel.Base
             {
                 return new InfoRetString(@"System Idle Process");
             }
-            string fin = "";
+            string exePath = "";
             string qry = "SELECT ExecutablePath,CommandLine FROM Win32_Process WHERE ProcessId = " + processId;
             try
             {
@@ -103,20 +103,20 @@ namespace Pelmevel.Base
                         using (ManagementObject thisObject = collection.Cast<ManagementObject>().FirstOrDefault())
                         {
                             if (thisObject == null)
-                                return new InfoRetString(fin);
-                            fin = (string)thisObject["ExecutablePath"];
-                            if (fin == null)
-                                fin = "";
-                            else if (fin.StartsWith(@"\\?\") && fin.Length > 4)
-                                fin = fin.Substring(4);
-                            if (fin.EndsWith("javac.exe") || fin.EndsWith("java.exe"))
+                                return new InfoRetString(exePath);
+                            exePath = (string)thisObject["ExecutablePath"];
+                            if (exePath == null)
+                                exePath = "";
+                            else if (exePath.StartsWith(@"\\?\") && exePath.Length > 4)
+                                exePath = exePath.Substring(4);
+                            if (exePath.EndsWith("javac.exe") || exePath.EndsWith("java.exe"))
                             {
                                 string cl = (string)thisObject["CommandLine"];
                                 int p1 = cl.IndexOf("-jar ");
                                 int p2 = cl.IndexOf(".jar", p1 + 1);
                                 if (p1 != -1 && p2 != -1)
                                 {
-                                    fin = cl.Substring(p1 + 5, p2 - p1 - 5 + 4);
+                                    exePath = cl.Substring(p1 + 5, p2 - p1 - 5 + 4);
                                 }
                             }
                         }
@@ -127,7 +127,7 @@ namespace Pelmevel.Base
             {
                 Console.WriteLine(e.Message);
             }
-            return new InfoRetString(fin);
+            return new InfoRetString(exePath);
         }
 
         public InfoRetString SanitizeProcessPathOLD(int pid)
@@ -390,11 +390,11 @@ namespace Pelmevel.Base
         public InfoRetBool FileExistByProcessName(string name)
         {
             if (name.EndsWith(".exe")) name = name.Substring(0, name.Length - 4);
-            bool va = false;
+            bool exists = false;
             try
             {
                 Process[] processesByName = Process.GetProcessesByName(name);
-                if (processesByName.Length > 0) va = true;
+                if (processesByName.Length > 0) exists = true;
                 for (int pos = 0; pos < processesByName.Length; pos++)
                 {
                     processesByName[pos].Dispose();
@@ -404,7 +404,7 @@ namespace Pelmevel.Base
             {
                 return new InfoRetBool(ClassName, "FileExistByProcessName", e.Message, false);
             }
-            return new InfoRetBool(va);
+            return new InfoRetBool(exists);
         }
 
         /// <summary>
@@ -449,18 +449,18 @@ namespace Pelmevel.Base
             {
                 path = path.ToLower();
                 Process[] ps = Process.GetProcesses();
-                List<int> tofin = new List<int>();
+                List<int> ids = new List<int>();
                 for (int pos = 0; pos < ps.Length; pos++)
                 {
                     try
                     {
-                        string ss = ps[pos].MainModule.FileName;
-                        if (path == ss.ToLower()) tofin.Add(ps[pos].Id);
+                        string fileName = ps[pos].MainModule.FileName;
+                        if (path == fileName.ToLower()) ids.Add(ps[pos].Id);
                     }
                     catch (Exception e) { }
                     ps[pos].Dispose();
                 }
-                return tofin.ToArray();
+                return ids.ToArray();
             }
         }
 
