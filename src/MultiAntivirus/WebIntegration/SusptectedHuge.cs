@@ -91,9 +91,7 @@ namespace MultiAntivirus.WebIntegration {
 					contentIsContent.Add( act.version );
 					contentIsContent.Add( act.base64 );
 				}
-				InfoRetString retS = web.SendPost( mac, VfsUrl, contentIsName, contentIsContent );
-				
-				retf = retS;
+				retf = web.SendPost( mac, VfsUrl, contentIsName, contentIsContent );
 			
 			XML xml = new XML( retf );
 			
@@ -152,9 +150,7 @@ namespace MultiAntivirus.WebIntegration {
 				
 				WebPost web = new WebPost();
 				
-				InfoRetString retS = web.SendPost( mac, VfsUrl, contentIsName, contentIsContent );
-				
-				retf = retS;
+				retf = web.SendPost( mac, VfsUrl, contentIsName, contentIsContent );
 			
 			XML xml = new XML( retf );
 			

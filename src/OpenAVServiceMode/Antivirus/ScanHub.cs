@@ -113,7 +113,7 @@ namespace OpenAVServiceMode.Antivirus
                     {
 
                         ConfFile _conf = new ConfFile(new MAC("ScanHub"), Module.LocalPath("conf/openav/threads"), t);
-                        InfoRet _ir = _conf.Set(t);
+                        _conf.Set(t);
                     }
                 }
                 _r = true;
@@ -314,8 +314,7 @@ namespace OpenAVServiceMode.Antivirus
 
                     // A fresh instance only lets the instance method run; all the state it uses is
                     // static.
-                    ScanHub _os = new ScanHub();
-                    _os.JobsProcess();
+                    new ScanHub().JobsProcess();
                     return true;
                 }
             }
@@ -558,13 +557,12 @@ namespace OpenAVServiceMode.Antivirus
             try
             {
                 _escan = new EnginesScan(false);
-                InfoRet _infoscan = _escan.Scan(_job);
+                _escan.Scan(_job);
             }
             catch (Exception m)
             {
-                StackTrace _st = new StackTrace(m);
                 Report.SBug("ScanHub", "ThreadScan", m.Message);
-                Report.SBug("ScanHub", "ThreadScan", _st.ToString());
+                Report.SBug("ScanHub", "ThreadScan", new StackTrace(m).ToString());
                 _fault = "Scan failed: " + m.Message;
             }
 
@@ -592,7 +590,7 @@ namespace OpenAVServiceMode.Antivirus
                 // with the error, not as clean.
                 _job.EventScanDesc("ScanHub", _fault);
                 _job.EventScanEnd(false, true);
-                AntivirusSuspect _av2 = new AntivirusSuspect("ScanHub", _fault, _job.PathGet(), _job.isScanFile(), _job.isScanString(), _job.isScanRegistry());
+                new AntivirusSuspect("ScanHub", _fault, _job.PathGet(), _job.isScanFile(), _job.isScanString(), _job.isScanRegistry());
             }
             else if (_escan != null)
             {
@@ -607,7 +605,7 @@ namespace OpenAVServiceMode.Antivirus
                     _job.EventScanDesc(_av, _desc);
                     // The constructor itself records the detection in a static list; the instance
                     // is not kept.
-                    AntivirusAttack _antivirusattack = new AntivirusAttack( _av, _desc, _job.PathGet(), _escan.WasFoundInFile(), _escan.WasFoundInString(), _escan.WasFoundInReg());
+                    new AntivirusAttack( _av, _desc, _job.PathGet(), _escan.WasFoundInFile(), _escan.WasFoundInString(), _escan.WasFoundInReg());
                 }
                 else
                     if (_issuspectet)
@@ -615,7 +613,7 @@ namespace OpenAVServiceMode.Antivirus
                     string _av = _escan.getAntiVirusName();
                     string _desc = _escan.getVirusName();
                     _job.EventScanDesc(_av, _desc);
-                    AntivirusSuspect _av1 = new AntivirusSuspect( _av, _desc, _job.PathGet(), _escan.WasFoundInFile(), _escan.WasFoundInString(), _escan.WasFoundInReg());
+                    new AntivirusSuspect( _av, _desc, _job.PathGet(), _escan.WasFoundInFile(), _escan.WasFoundInString(), _escan.WasFoundInReg());
                 }
             }
 

@@ -62,7 +62,7 @@ namespace OpenAVServiceMode.EnginePelmevel
                         for (int i = 0; i < ar.Size(); i++)
                         {
                             MinerInfo info = ar.Get(i);
-                            AntivirusAttack attack = new AntivirusAttack("pelmevel-anti-miner", info.appname, info.path, true, false, false);
+                            new AntivirusAttack("pelmevel-anti-miner", info.appname, info.path, true, false, false);
                         }
 
                     }

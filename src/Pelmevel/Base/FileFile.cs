@@ -36,8 +36,7 @@ namespace Pelmevel.Base
                     {
                         FileInfo Fi = new FileInfo(path);
                         DateTime DT = Fi.LastWriteTime;
-                        long longVariable = new DateTimeOffset(DT).ToUnixTimeSeconds();
-                        return new InfoRetLong(longVariable);
+                        return new InfoRetLong(new DateTimeOffset(DT).ToUnixTimeSeconds());
                     }
                     catch(System.Exception e)
                     {
@@ -59,8 +58,7 @@ namespace Pelmevel.Base
                 {
                     DirectoryInfo Dir = new DirectoryInfo(path);
                     DateTime DT = Dir.CreationTime;
-                    long longVariable = new DateTimeOffset(DT).ToUnixTimeSeconds();
-                    return new Time(longVariable);
+                    return new Time(new DateTimeOffset(DT).ToUnixTimeSeconds());
                 }
                 catch (System.Exception e)
                 {
@@ -205,8 +203,7 @@ namespace Pelmevel.Base
                         try
                         {
                             FileInfo Fi = new FileInfo(path);
-                            long longVariable = Fi.Length;
-                            return new InfoRetLong(longVariable);
+                            return new InfoRetLong(Fi.Length);
                         }
                         catch (System.Exception e)
                         {

@@ -298,8 +298,7 @@ namespace Pelmevel.Base
                 {
                     using (Process process = Process.GetProcessById(ids[0]))
                     {
-                        string fin = process.MainModule.FileName;
-                        return fin;
+                        return process.MainModule.FileName;
                     }
                 }
             }
@@ -350,9 +349,7 @@ namespace Pelmevel.Base
                 {
                     using (Process process = Process.GetProcessById(ids[0]))
                     {
-                        int d;
-                        d = process.BasePriority;
-                        return d.ToString();
+                        return process.BasePriority.ToString();
                     }
                 }
             }
@@ -442,8 +439,7 @@ namespace Pelmevel.Base
             if (path.StartsWith("process.")) path = path.Substring(8);
             if (path.Length > 0 && char.IsNumber(path[0]))
             {
-                int[] ids = new[] { int.Parse(path) };
-                return ids;
+                return new[] { int.Parse(path) };
             }
             else
             {

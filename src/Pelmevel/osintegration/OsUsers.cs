@@ -69,8 +69,7 @@ namespace Pelmevel.osintegration  {
 		  }
 
 		 public String getRunningUser() {
-		    String username = System.Environment.UserName;
-		    return username;
+		    return System.Environment.UserName;
 		 }
 
 	}

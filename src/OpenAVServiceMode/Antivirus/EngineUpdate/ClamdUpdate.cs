@@ -182,7 +182,6 @@ namespace OpenAVServiceMode.Antivirus.EngineUpdate
                   else if (line[53] == '>') WorkingProgress = 100;
                 }
               }
-              line = null;
             }
             process.WaitForExit();    //blocco nel thread
             exitCode = process.ExitCode;

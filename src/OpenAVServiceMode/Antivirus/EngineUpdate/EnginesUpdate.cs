@@ -89,7 +89,7 @@ namespace OpenAVServiceMode.Antivirus.EngineUpdate
         InfoRet iR = engines[I].Initialization(mac);
         if (!iR.noFault())
         {
-          Report.SError(ClassName, "Initialize", (InfoRetInterface)iR);
+          Report.SError(ClassName, "Initialize", iR);
         }
       }
       return new InfoRet();

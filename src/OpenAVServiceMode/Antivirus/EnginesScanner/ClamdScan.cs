@@ -30,8 +30,7 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
     }
     public ConfFile Conf(MAC mac)
     {
-      ConfFile cf = new ConfFile(mac, Module.LocalPath("conf/engines/clamav-ipport"), "127.0.0.1:" + Module.PortClamd().ToString());
-      return cf;
+      return new ConfFile(mac, Module.LocalPath("conf/engines/clamav-ipport"), "127.0.0.1:" + Module.PortClamd().ToString());
     }
     public bool isVirus()
     {
