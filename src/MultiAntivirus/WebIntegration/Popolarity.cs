@@ -28,7 +28,7 @@ namespace MultiAntivirus.WebIntegration {
 			MAC mac = new MAC( ClassName );
 			
 			InfoRetString retf = vfs.FileGet( mac,
-				"https://www.avportal.example/vhosts/avportal/apiprecongitiveav.php?" +
+				VfsUrl + "?" +
 				"CMD=popolarityadd&" +
 				"APPCODE=" + HttpUtility.UrlEncode( appcode ) + "&" +
 				"APPNAME=" + HttpUtility.UrlEncode( appname ) + "&" +
@@ -74,7 +74,7 @@ namespace MultiAntivirus.WebIntegration {
 			MAC mac = new MAC( ClassName );
 			
 			InfoRetString retf = vfs.FileGet( mac,
-				"https://www.avportal.example/vhosts/avportal/apiprecongitiveav.php?" +
+				VfsUrl + "?" +
 				"CMD=popolaritylist&" +
 				"RNDCODE=" + rnd.toString() + "&" +
 				"HIDEHELP=true" );

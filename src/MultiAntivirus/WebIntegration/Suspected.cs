@@ -85,7 +85,7 @@ namespace MultiAntivirus.WebIntegration {
 			MAC mac = new MAC( ClassName );
 			
 			InfoRetString retf = vfs.FileGet( mac,
-				"https://www.avportal.example/vhosts/avportal/apiprecongitiveav.php?" +
+				VfsUrl + "?" +
 				"CMD=suspectget&" +
 				"SUSPECTID=" + id + "&" +
 				"HIDEHELP=true"
@@ -118,7 +118,7 @@ namespace MultiAntivirus.WebIntegration {
 			MAC mac = new MAC( ClassName );
 			
 			InfoRetString retf = vfs.FileGet( mac,
-				"https://www.avportal.example/vhosts/avportal/apiprecongitiveav.php?" +
+				VfsUrl + "?" +
 				"CMD=suspectlist&" +
 				"HIDEHELP=true"
 			);

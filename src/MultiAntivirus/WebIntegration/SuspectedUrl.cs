@@ -26,7 +26,7 @@ namespace MultiAntivirus.WebIntegration {
 			MAC mac = new MAC( ClassName );
 			
 			InfoRetString retf = vfs.FileGet( mac,
-				"https://www.avportal.example/vhosts/avportal/apiprecongitiveav.php?" +
+				VfsUrl + "?" +
 				"CMD=suspecturladd&" +
 				"CATEGORY=" + category + "&" +
 				"SUSPECTED=" + url + "&" +
@@ -70,7 +70,7 @@ namespace MultiAntivirus.WebIntegration {
 			MAC mac = new MAC( ClassName );
 			
 			InfoRetString retf = vfs.FileGet( mac,
-				"https://www.avportal.example/vhosts/avportal/apiprecongitiveav.php?" +
+				VfsUrl + "?" +
 				"CMD=suspecturllist&" +
 				"RNDCODE=" + rnd.toString() + "&" +
 				"HIDEHELP=true"
