@@ -54,7 +54,7 @@ namespace MultiAntivirusSingleUse
             
             // ENGINES Scanner Start//  //aspetto 20 secondi
             //:::::::::::::::::::::::://
-            EnginesScan es = new EnginesScan(true);
+            new EnginesScan(true);
 
 
 
