@@ -153,7 +153,7 @@ namespace Pelmevel.Base
             closed = true;
         }
 
-        public String tostring()
+        public String toString()
         {
             return primitive.ToString();
         }
