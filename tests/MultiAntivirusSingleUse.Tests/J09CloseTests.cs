@@ -4,6 +4,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Clamson.Clamd;
+using OpenAVServiceMode.Antivirus;
 using Xunit;
 
 namespace MultiAntivirusSingleUse.Tests
@@ -29,7 +30,7 @@ namespace MultiAntivirusSingleUse.Tests
                 Assert.True(program.WaitForExit(60000));
                 string output = program.StandardOutput.ReadToEnd();
                 Assert.Contains(eicar + " virus name: Eicar-Test-Signature", output);
-                Assert.ThrowsAny<Exception>(() => new ClamdClient("127.0.0.1", 33100).Ping());
+                Assert.ThrowsAny<Exception>(() => new ClamdClient("127.0.0.1", Module.PortClamd()).Ping());
             }
         }
 

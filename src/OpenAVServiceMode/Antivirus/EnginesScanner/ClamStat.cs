@@ -83,7 +83,7 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
       }
       catch (Exception e)
       {
-        Report.SError("ClamStat", "isClamdOnline", e.Message);
+        Report.SError(ClassName, "isClamdOnline", e.Message);
         return false;
       }
       int connections = 0;

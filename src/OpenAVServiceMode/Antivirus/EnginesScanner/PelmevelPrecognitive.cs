@@ -11,7 +11,7 @@ namespace OpenAVServiceMode.Antivirus.EnginesScanner
   class PelmevelPrecognitive : EngineInterface
   {
 
-    MAC mac = new MAC("PelmevelPrecognitive");
+    MAC mac = new MAC(ClassName);
     const string ClassName = "PelmevelPrecognitive";
     VFS vfs = new VFS();
     /// <summary>
